@@ -17,8 +17,4 @@ namespace Chipmunk.Plugins.Remoting.Framework
 	//-------------------------------------------------------------------------------------------------
 	//the delegate that represents a method that takes TerminateEventArgs as its paramter (speaker side)
 	public delegate void TerminateEventHandler(object sender, TerminateEventArgs e);
-
-	//-------------------------------------------------------------------------------------------------
-	//the delegate used for logging - take an exception and log/display it
-	public delegate void LogErrorHandler(Exception exception);
 }

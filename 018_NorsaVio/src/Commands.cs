@@ -484,7 +484,9 @@ namespace NorsaVio
 	{
 		On		=	0,
 		Off		=	1,
-		Unknown	=	2
+		Unknown	=	2,
+		High	=	On,
+		Low		=	Off
 	}
 	#region GetInitialStateCommand
 	internal sealed class GetInitialStateCommand : Command
