@@ -232,24 +232,11 @@ namespace Chipmunk
 			// the chosen zenith that day.
 			double cosH = (Math.Cos(zenith) - (sinDec * Math.Sin(latR))) / (cosDec * Math.Cos(latR));
 
-			// Sun always below the zenith: no sunrise. For a sunset the code falls through and
-			// Acos returns NaN.
-			if(cosH > 1)
+			// Sun always below (polar night) or always above (midnight sun) the zenith: there is
+			// no sunrise and no sunset that day.
+			if(cosH > 1 || cosH < -1)
 			{
-				if(isRise)
-				{
-					return DateTime.MinValue;
-				}
-			}
-
-			// Sun always above the zenith: no sunset. For a sunrise the code falls through the
-			// same way.
-			if(cosH < -1)
-			{
-				if(!isRise)
-				{
-					return DateTime.MaxValue;
-				}
+				return isRise ? DateTime.MinValue : DateTime.MaxValue;
 			}
 
 			double H;

@@ -124,6 +124,10 @@ namespace Chipmunk
         internal Downloader(DownloadFileCollection dfc)
         {
             this.dfc = dfc;
+            // files are installed in the folder PluginHost.LoadPlugins scans for the plugin's type
+            string typeFolder = dfc.PluginType == PluginType.IAppDomainPlugin ? "IAppDomainPlugins" : "IChipmunkPlugins";
+            this.storePath = Path.Combine(this.storePath, typeFolder);
+            this.pluginPath = Path.Combine(this.pluginPath, typeFolder);
         }
 
         internal void Download()

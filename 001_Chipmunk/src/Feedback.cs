@@ -10,7 +10,7 @@ namespace Chipmunk
     internal partial class Feedback : Form
     {
         #region Private Members
-        Chipmunk.com.quarotra.www.Chipmunk service;
+        global::Chipmunk.com.quarotra.www.Chipmunk service;
         #endregion
 
         #region Constructor(s)
@@ -18,9 +18,9 @@ namespace Chipmunk
         {
             InitializeComponent();
 
-            this.Icon = Chipmunk.Properties.Resources.AppIcon;
+            this.Icon = global::Chipmunk.Properties.Resources.AppIcon;
 
-            this.service = new Chipmunk.com.quarotra.www.Chipmunk();
+            this.service = new global::Chipmunk.com.quarotra.www.Chipmunk();
 
             // The completion handler is attached once here; every SubmitFeedbackAsync call reports
             // back through it, so it also restores the cursor and the Send button.
@@ -133,20 +133,19 @@ namespace Chipmunk
             try
             {
 
-                // Cancelled is tested before Result because reading Result on a cancelled or
-                // failed call throws. On failure the TargetInvocationException from Result lands
-                // in the catch below.
+                // Cancelled and Error are tested before Result because reading Result on a
+                // cancelled or failed call throws.
                 if ( e.Cancelled )
                 {
                     this.ProcessResult( "Feedback cancelled by user.", LogEntryType.Error );
                 }
-                else if ( e.Result )
-                {
-                    this.ProcessResult( "Thank you. Your feedback has been sent.", LogEntryType.Success );
-                }
                 else if ( e.Error != null )
                 {
                     this.ProcessResult( "There was a problem sending your feedback." + Environment.NewLine + e.Error.ToString(), LogEntryType.Error );
+                }
+                else if ( e.Result )
+                {
+                    this.ProcessResult( "Thank you. Your feedback has been sent.", LogEntryType.Success );
                 }
                 else
                 {

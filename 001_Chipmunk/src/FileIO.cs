@@ -18,8 +18,6 @@ using Chipmunk.Windows.Forms;
 
 namespace Chipmunk
 {
-    internal delegate void GetCommandTreeInvoker(string path);
-    internal delegate void MessageBoxInvoker(string message, string title);
 
     internal static class FileIO
     {
@@ -95,7 +93,7 @@ namespace Chipmunk
                 try
                 {
                     // get path to data file 
-                    file = Path.Combine(Application.StartupPath, Settings.Default.CommandTree);
+                    file = Path.Combine(Application.StartupPath, Properties.Settings.Default.CommandTree);
 
                     // set new path
                     IsolatedStorage.Settings.FilePath = file;
@@ -364,6 +362,9 @@ namespace Chipmunk
                             StateService.TrialItemLimit - 1));
                     }
                 }
+
+                // link each item to its parent, which the event service reads
+                ((Root)StateService.CommandTreeProvider.CommandTree).LinkParents();
 
                 // update file type
                 StateService.FileType = FileType.Old;

@@ -140,6 +140,9 @@ namespace Chipmunk
             // update plugins directories...
             this.CopyPlugins();
 
+            // start the event service, which runs the command tree for each event...
+            EventService.GetInstance();
+
             // load plugins...
             this.LoadPlugins();
 
@@ -256,7 +259,7 @@ namespace Chipmunk
             // Guards against being called before Initialize has built the event list or the host.
             if (StateService.ChipmunkEvents != null && pluginHost != null)
             {
-                PayloadMessage payload = StateService.ChipmunkEvents[EventType.OnChipmunkOpen].GetPayload();
+                Chipmunk.CommandTree.Payload payload = StateService.ChipmunkEvents[EventType.OnChipmunkOpen].GetPayload();
                 pluginHost.SendInternalEvent(payload.ToPluginPayload());
             }
         }

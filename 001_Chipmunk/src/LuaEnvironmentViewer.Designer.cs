@@ -112,7 +112,7 @@ namespace Chipmunk
         {
             string script = "Environment unavailable ";
             ScriptingHostEventArgs arguments = sh.DoStringInternal("return Chipmunk.ShowTable(_G, \"_G\")");
-            if (arguments.ScriptingHostResult == ScriptingHostResult.NoError && arguments.ReturnValues.Length == 1)
+            if (arguments.ScriptingHostResult == Chipmunk.Common.ScriptingHostResult.OK && arguments.ReturnValues.Length == 1)
                 script = arguments.ReturnValues[0].ToString();
             FillBrainChild(script);
             FillListViews();
@@ -123,7 +123,7 @@ namespace Chipmunk
         {
             string script = "Environment unavailable ";
             ScriptingHostEventArgs arguments = sh.DoStringInternal("return Chipmunk.ShowTable(_G, \"_G\")");
-            if (arguments.ScriptingHostResult == ScriptingHostResult.NoError && arguments.ReturnValues.Length == 1)
+            if (arguments.ScriptingHostResult == Chipmunk.Common.ScriptingHostResult.OK && arguments.ReturnValues.Length == 1)
                 script = arguments.ReturnValues[0].ToString();
             RefreshBrainChild(script);
             ClearListViews();
@@ -182,8 +182,8 @@ namespace Chipmunk
 
         private void FillListViews()
         {
-            LuaInterface.LuaTable tbl;
-            System.Collections.Specialized.ListDictionary ltbl = null;
+            NLua.LuaTable tbl;
+            System.Collections.IDictionary ltbl = null;
             string typeName;
 
             lock (sh.SyncRoot) // Lock down the environment while we are copying it.
@@ -204,6 +204,7 @@ namespace Chipmunk
                                 break;
 
                             case ("System.Double"):
+                            case ("System.Int64"):
                                 AddListViewEntry(listViewNumbers, entry.Key.ToString(), entry.Value);
                                 break;
 

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using Chipmunk.Properties;
-using LuaInterface;
+using NLua;
 
 namespace Chipmunk
 {
@@ -206,12 +206,12 @@ namespace Chipmunk
         {
             // Filled once on Load, so the lists are a snapshot and miss later changes.
             LuaTable variables = this.sh.GetVariables();
-            ListDictionary t = this.sh.Lua.GetTableDict(variables);
+            System.Collections.IDictionary t = this.sh.Lua.GetTableDict(variables);
             foreach (System.Collections.DictionaryEntry entry in t)
             {
-                // LuaInterface hands over Lua strings, numbers and booleans as System.String,
-                // System.Double and System.Boolean. Values of any other type match no case and are
-                // not listed.
+                // NLua hands over Lua strings, numbers and booleans as System.String, System.Int64
+                // (integers) or System.Double, and System.Boolean. Values of any other type match
+                // no case and are not listed.
                 string vartype = entry.Value.GetType().ToString();
                 switch (vartype)
                 {
@@ -220,6 +220,7 @@ namespace Chipmunk
                     break;
 
                 case "System.Double":
+                case "System.Int64":
                     this.AddListViewEntry(this.listViewNumbers, entry.Key.ToString(), entry.Value);
                     break;
 

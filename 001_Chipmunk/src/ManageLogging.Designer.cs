@@ -447,7 +447,9 @@ namespace Chipmunk
          // 
          // imageList1
          // 
-         this.imageList1.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
+         // The five log entry images are kept as single bitmaps in ManageLogging.resx.
+         foreach (string image in new string[] { "Warning", "Information", "SuccessComplete", "Serious", "Critical" })
+            this.imageList1.Images.Add((System.Drawing.Image)resources.GetObject("imageList1." + image));
          this.imageList1.TransparentColor = System.Drawing.Color.Magenta;
          this.imageList1.Images.SetKeyName(0, "Warning.bmp");
          this.imageList1.Images.SetKeyName(1, "Information.bmp");

@@ -104,26 +104,19 @@ namespace Chipmunk
 
       /// <summary>
       /// ItemCheck is raised before the check state changes, so e.CurrentValue holds the old state
-      /// and the plugin gets its inverse. Only the selected item is updated; with no selection the
-      /// flag is left as it was.
+      /// and the plugin of the checked item gets its inverse.
       /// </summary>
       private void checkedListBoxPlugins_ItemCheck(object sender, ItemCheckEventArgs e)
       {
-         if (checkedListBoxPlugins.SelectedItem != null)
-         {
-            LoggablePlugin lp = (LoggablePlugin)checkedListBoxPlugins.SelectedItem;
-            lp.LoggingEnabled = (e.CurrentValue == CheckState.Checked ? false : true);
-         }
+         LoggablePlugin lp = (LoggablePlugin)checkedListBoxPlugins.Items[e.Index];
+         lp.LoggingEnabled = (e.CurrentValue == CheckState.Checked ? false : true);
          buttonApply.Enabled = true;
       }
 
       private void checkedListBoxMessagingPlugins_ItemCheck(object sender, ItemCheckEventArgs e)
       {
-         if (checkedListBoxMessagingPlugins.SelectedItem != null)
-         {
-            LoggablePlugin lp = (LoggablePlugin)checkedListBoxMessagingPlugins.SelectedItem;
-            lp.LoggingEnabled = (e.CurrentValue == CheckState.Checked ? false : true);
-         }
+         LoggablePlugin lp = (LoggablePlugin)checkedListBoxMessagingPlugins.Items[e.Index];
+         lp.LoggingEnabled = (e.CurrentValue == CheckState.Checked ? false : true);
          buttonApply.Enabled = true;
       }
 
@@ -152,7 +145,7 @@ namespace Chipmunk
          {
             textBoxLogFile.Text = openFileDialog1.FileName;
             LoadLogHandler load = LoadLog;
-            Utilities.BeginInvoke(load, openFileDialog1.FileName);
+            Utilities.BeginInvoke(load, new object[] { openFileDialog1.FileName });
          }
       }
 
@@ -408,7 +401,8 @@ namespace Chipmunk
                xmlTextReader.ReadToFollowing("Caption");
                string caption = xmlTextReader.ReadString();
                ListViewItem item = new ListViewItem(new string[] {eventType.ToString(), createdDate, pluginName, caption},
-                                                    (int)eventType);
+                                                    // five images: an Event entry shows the Information one
+                                                    eventType == LogEntryType.Event ? (int)LogEntryType.Information : (int)eventType);
                item.Tag = lineNumber;
                listViewItemCollection.Add(item);
             }

@@ -14,9 +14,7 @@ using System.Runtime.Remoting.Messaging;
 using Chipmunk.Plugins;
 using Chipmunk.Common;
 using Chipmunk.Plugins.Framework;
-using Chipmunk.Plugins.Framework.Exceptions;
 using Chipmunk.Plugins.Interfaces;
-using PluginHostEventArgs = Chipmunk.Plugins.PluginHostEventArgs;
 
 
 namespace Chipmunk

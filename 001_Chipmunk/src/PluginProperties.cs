@@ -250,7 +250,7 @@ namespace Chipmunk
 					isComplex = true;
 					propertyNode.AppendChild(xmlDocument.ImportNode((XmlElement)keyValuePair.Value, true));
 				}
-				if (keyValuePair.Value is IXmlPersistable)
+				else if (keyValuePair.Value is IXmlPersistable)
 				{
 					isComplex = true;
 					valueNode = ((IXmlPersistable)keyValuePair.Value).WriteToXml(xmlDocument);

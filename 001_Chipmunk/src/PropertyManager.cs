@@ -39,8 +39,12 @@ namespace Chipmunk
     /// </summary>
     public void RegisterPlugin(IPlugin plugin)
     {
-      // Dictionary.Add throws ArgumentException if the DeviceID is already registered.
-      iPlugins.Add(plugin.DeviceID, plugin);
+      // A second plugin with a DeviceID already registered is left out, so the plugins after it
+      // still load.
+      if (!iPlugins.ContainsKey(plugin.DeviceID))
+      {
+        iPlugins.Add(plugin.DeviceID, plugin);
+      }
     }
 
     /// <summary>

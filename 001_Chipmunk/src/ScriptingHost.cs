@@ -6,7 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
-using LuaInterface;
+using NLua;
 using Chipmunk.Plugins.Interfaces;
 using Chipmunk.Common;
 
@@ -140,6 +140,17 @@ namespace Chipmunk
 			}
 		}
 
+		/// <summary>
+		/// The global table of the Lua state, which holds the script variables.
+		/// </summary>
+		internal LuaTable GetVariables()
+		{
+			lock (syncRoot)
+			{
+				return lua.GetTable("_G");
+			}
+		}
+
 		internal ScriptingHostEventArgs DoStringInternal(string chunk)
 		{
 			return DoStringInternal(chunk, null);
@@ -167,11 +178,11 @@ namespace Chipmunk
 					
 					if (table != null)
 					{
-						foreach (DictionaryEntry item in table)
+						foreach (DictionaryEntry item in (IDictionary)lua.GetTableDict(table))
 						{
-							if (item.Key is string || item.Key is double)
+							if (item.Key is string || item.Key is double || item.Key is long)
 							{
-								if (item.Value is string || item.Value is double || item.Value is bool)
+								if (item.Value is string || item.Value is double || item.Value is long || item.Value is bool)
 								{
 									IsolatedStorage.Settings.LuaPersistableData.Add(item);
 								}
@@ -292,6 +303,9 @@ namespace Chipmunk
 
 				lua["Chipmunk.Controller"] = controller;
 				ReadLuaPersistableData();
+				// require looks for the Chipmunk module in the Plugins\Lua folder first.
+				string folder = Path.Combine(Path.Combine(Application.UserAppDataPath, "Plugins"), "Lua");
+				lua["package.path"] = Path.Combine(folder, "?.lua") + ";" + lua["package.path"];
 				lua.DoString("require \"Chipmunk\"");
 			}
 			catch(Exception exception)
@@ -303,6 +317,8 @@ namespace Chipmunk
 		private void SetLastPayload(IPayload payload)
 		{
 			lastPayload = payload;
+			// Scripts read the triggering payload as Chipmunk.LastPayload.
+			lua["Chipmunk.LastPayload"] = payload;
 			this.controller.OnPluginEvent(payload);
 		}
 

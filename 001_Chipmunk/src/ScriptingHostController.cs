@@ -8,10 +8,9 @@ using System.Security.Principal;
 using System.Text;
 using System.Xml;
 
-using LuaInterface;
+using NLua;
 
 using Chipmunk.Common;
-using Chipmunk.Device.DawnDusk;
 using Chipmunk.Plugins;
 using Chipmunk.Plugins.Interfaces;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Text;
 using Chipmunk.Common;
-using LuaInterface;
+using NLua.Exceptions;
 
 namespace Chipmunk
 {

@@ -31,9 +31,13 @@ namespace Chipmunk {
 		public void Add(DictionaryEntry de) {
 			// A duplicate key overwrites the earlier value.
 			hashtable[de.Key] = de.Value;
+			enumerator = null;
+			position = -1;
 		}
 		public void Clear() {
 			hashtable.Clear();
+			enumerator = null;
+			position = -1;
 		}
 		public int Count {
 			get { return hashtable.Count; }

@@ -477,7 +477,19 @@ namespace Chipmunk
 
             set
             {
-                this.autoStartup = value;
+                // the user's Run key follows the setting whenever it changes
+                if (this.autoStartup != value)
+                {
+                    this.autoStartup = value;
+                    if (value)
+                    {
+                        Chipmunk.AutoStartup.Activate();
+                    }
+                    else
+                    {
+                        Chipmunk.AutoStartup.Deactivate();
+                    }
+                }
             }
         }
         /// <summary>

@@ -365,23 +365,6 @@ namespace Chipmunk
 								{
 									temp.Append(@"\v");
 								}
-								else if (language == Language.Lua)
-								{
-									// Escapes brackets in Lua output only, so the text cannot end
-									// a [[...]] long bracket.
-									if (c == '[')
-									{
-										temp.Append(@"\[");
-									}
-									else if (c == ']')
-									{
-										temp.Append(@"\]");
-									}
-									else
-									{
-										temp.Append(c);
-									}
-								}
 								else
 								{
 									temp.Append(c);

@@ -151,8 +151,8 @@ namespace Chipmunk.Plugins
 
 				foreach (char c in input)
 				{
-					// Escapes control characters, quotes, backslash and square brackets so the
-					// text stays inside a single-quoted Lua string.
+					// Escapes control characters, quotes and backslash so the text stays inside a
+					// single-quoted Lua string.
 					if      (c == '\a')  sb.Append(@"\a");
 					else if (c == '\b')  sb.Append(@"\b");
 					else if (c == '\f')  sb.Append(@"\f");
@@ -163,8 +163,6 @@ namespace Chipmunk.Plugins
 					else if (c == '\\')  sb.Append(@"\\");
 					else if (c == '\"')  sb.Append(@"\""");
 					else if (c == '\'')  sb.Append(@"\'");
-					else if (c == '[')   sb.Append(@"\[");
-					else if (c == ']')   sb.Append(@"\]");
 					else sb.Append(c);
 				}
 

@@ -2,13 +2,14 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
-using NorsaVio;
 using Chipmunk.Common;
 using Chipmunk.Plugins;
 using Chipmunk.Plugins.Interfaces;
 
 namespace Chipmunk.Plugins.GC100
 {
+	using NorsaVio;
+
 	internal class CommandDialog : System.Windows.Forms.Form
 	{
 		private Label label1;

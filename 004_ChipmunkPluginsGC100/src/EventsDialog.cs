@@ -7,10 +7,11 @@ using System.IO;
 using Chipmunk.Common;
 using Chipmunk.Plugins;
 using Chipmunk.Plugins.Interfaces;
-using NorsaVio;
 
 namespace Chipmunk.Plugins.GC100
 {
+  using NorsaVio;
+
   /// <summary>
   /// Summary description for EventsDialog.
   /// </summary>

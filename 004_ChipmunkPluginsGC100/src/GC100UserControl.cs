@@ -3,13 +3,13 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using NorsaVio;
-
 using Chipmunk.Plugins;
 using Chipmunk.Plugins.Interfaces;
 
 namespace Chipmunk.Plugins.GC100
 {
+   using NorsaVio;
+
    // User control that displays the GC-100 settings
    internal class GC100UserControl : System.Windows.Forms.UserControl
    {

@@ -57,15 +57,18 @@ namespace Chipmunk.Plugins.GC100
 
 							switch (moduleType) {
 								case ModuleType.Serial:
+								case ModuleType.SerialPort:
 									Address address = Address.GetAddress(
 										payload.Variables["Address"].Value);
                   gc100Collection[ipAddress].SerialConnectors[address].Send(
 										payload.EventString);
 									break;
 								case ModuleType.IR:
+								case ModuleType.Relay:
 									gc100Collection[ipAddress].Send(payload.EventString);
 									break;
 								case ModuleType.IRFile:
+								case ModuleType.IRRelay:
 									// "Repeat" is given in seconds and passed on multiplied by
 									// 1000, e.g. 3 becomes 3000.
 									int repeat = Int32.Parse(payload.Variables["Repeat"].Value);

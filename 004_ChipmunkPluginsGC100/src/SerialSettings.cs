@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
-using Resource = Chipmunk.Plugins.Resources;
+using Resource = Chipmunk.Plugins.GC100.Resources;
 using NorsaVio;
 
 namespace Chipmunk.Plugins.GC100

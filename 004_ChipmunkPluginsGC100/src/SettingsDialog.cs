@@ -360,9 +360,10 @@ namespace Chipmunk.Plugins.GC100
                     buttonSearch.Tag = "Register";
                     buttonUnregister.Hide();
                 }
-                else if (Program.gc100Collection[comboBoxIP.SelectedText] == null)
+                else if (Program.gc100Collection[comboBoxIP.Text] == null)
                 {
                     buttonSearch.Text = "Connect";
+                    buttonSearch.Tag = "Connect";
                     buttonUnregister.Show();
                 }
             }

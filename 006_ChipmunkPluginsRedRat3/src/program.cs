@@ -420,6 +420,6 @@ namespace Chipmunk.Plugins.RedRat3
 		internal static readonly DateTime date = new DateTime(2006, 10, 19);
 		private const LearnDialog usesLearnDialog = LearnDialog.LearnButton;
 		private const bool usesCommandDialog = true;
-		private const bool usesSettingsDialog = false;
+		private const bool usesSettingsDialog = true;
 	}
 }

@@ -39,7 +39,10 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		#endregion
 
 		#region Properties
-		private IPAddress broadcastIP = defaultBroadcastIP;
+		// The CHIPMUNK_REMOTING_BROADCAST_IP setting (environment) replaces the default, e.g. 127.0.0.1
+		// so that invitations stay on this machine.
+		private IPAddress broadcastIP = Environment.GetEnvironmentVariable("CHIPMUNK_REMOTING_BROADCAST_IP") != null ?
+			IPAddress.Parse(Environment.GetEnvironmentVariable("CHIPMUNK_REMOTING_BROADCAST_IP")) : defaultBroadcastIP;
 
 		/// <summary>
 		/// Get/Set IP address for doing broadcast messages

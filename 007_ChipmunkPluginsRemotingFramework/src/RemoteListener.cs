@@ -35,6 +35,9 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		private Queue	distQueue;
 		private ArrayList	_clientList;
 		private const Int32 distQWaitTimeOut = Win32.INFINITE;
+		// Stands for the listener itself in the member list and the queue; no member can have
+		// this address, so a remote on this machine (127.0.0.1) is a member like any other.
+		private static readonly IPAddress Self = IPAddress.IPv6Loopback;
 
 		/// <summary>
 		/// Maximum number of times to send a system message.
@@ -74,7 +77,7 @@ namespace Chipmunk.Plugins.Remoting.Framework
 				distQueue   = new Queue();
 				_clientList = new ArrayList();
 
-				AddToClientList(IPAddress.Loopback);
+				AddToClientList(Self);
 				//start up the distribute thread
 				distributeThread = new Thread(new ThreadStart(DistributeMessagePump));
 				distributeThread.Start();
@@ -143,7 +146,7 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		protected override bool DoSend(byte[] messageBody)
 		{
 			//Listner sends go through the local distribute queue
-			EnqueueMessagePackage(messageBody, messageBody.Length, IPAddress.Loopback, IPAddress.Any);
+			EnqueueMessagePackage(messageBody, messageBody.Length, Self, IPAddress.Any);
 			return true;
 		} //DoSend
 
@@ -172,7 +175,7 @@ namespace Chipmunk.Plugins.Remoting.Framework
 				for (int x=0; x<_systemMessageTries; x++)
 				{
 					if (x>0) Thread.Sleep(_systemMessageDelayMilliSeconds);
-					EnqueueMessagePackage(messageBody, messageLen, IPAddress.Loopback, destinationIP);
+					EnqueueMessagePackage(messageBody, messageLen, Self, destinationIP);
 				} //do
 			}
 			catch (Exception ex)
@@ -373,7 +376,7 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		/// <param name="ipMessageEP">Destination IP Endpoint</param>
 		protected void DoSendDetails(byte[] message, int messageLen, IPEndPoint ipMessageEP)
 		{
-			if (ipMessageEP.Address.Equals(IPAddress.Loopback))
+			if (ipMessageEP.Address.Equals(Self))
 			{
 				SendToLocalListener(message);
 			}
@@ -523,7 +526,6 @@ namespace Chipmunk.Plugins.Remoting.Framework
 			if (!found)
 			{
 				ipEP = new IPEndPoint(inviteeIP,ClientPort);
-				//we do not ever delete from this list - otherwise will break ability to remote invite
 				_clientList.Add(ipEP);
 			} //if
 			return !found;
@@ -531,14 +533,13 @@ namespace Chipmunk.Plugins.Remoting.Framework
 
 		/// <summary>
 		/// Remove the specified IP address from the ClientList
-		/// 1/18/2005 - removed (again) as it caused problems with invite of conversation
 		/// </summary>
 		/// <param name="ipToRemove">Ip Address to remove</param>
 		protected void RemoveFromClientList(IPAddress ipToRemove)
 		{
 			foreach(IPEndPoint ipConvPoint in _clientList)
 			{
-				if (ReferenceEquals(ipConvPoint.Address,ipToRemove))
+				if (ipConvPoint.Address.Equals(ipToRemove))
 				{
 					_clientList.Remove(ipConvPoint);
 					break;

@@ -9,7 +9,7 @@ namespace Chipmunk.Plugins.Scheduler
 	/// <summary>
 	/// Dialog to choose the schedule which will be used for learning.
 	/// </summary>
-	internal class LearnEventDialog : System.Windows.Forms.Form
+	partial class LearnEventDialog : System.Windows.Forms.Form
 	{
 		#region Member variables
 		private System.Windows.Forms.ListView SchedulesView;

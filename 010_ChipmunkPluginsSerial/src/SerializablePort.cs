@@ -269,7 +269,7 @@ namespace Chipmunk.Plugins.Serial
                 Initialize();
                 SerialPort.Open();
                 Settings.Connected = true;
-                Program.SendLogEntry(string.Format("{0} opened normally.", Settings.PortName), string.Format("{0} Opened", Settings.PortName));
+                Program.SendLogEntry(string.Format("{0} opened normally.", Settings.PortName), string.Format("{0} Opened", Settings.PortName), Chipmunk.Common.LogEntryType.Information);
             }
             catch (Exception ex)
             {
@@ -296,7 +296,7 @@ namespace Chipmunk.Plugins.Serial
                 Settings.Connected = false;
                 Buffer.Clear();
                 found = 0;
-                Program.SendLogEntry(string.Format("{0} closed normally.", Settings.PortName), string.Format("{0} Closed", Settings.PortName));
+                Program.SendLogEntry(string.Format("{0} closed normally.", Settings.PortName), string.Format("{0} Closed", Settings.PortName), Chipmunk.Common.LogEntryType.Information);
             }
             catch (Exception ex)
             {
@@ -312,7 +312,10 @@ namespace Chipmunk.Plugins.Serial
         {
             SerialPort.BaudRate = Settings.BaudRate;
             SerialPort.DataBits = Settings.DataBits;
-            SerialPort.DiscardNull = Settings.DiscardNull;
+            // DiscardNull and ReceivedBytesThreshold are set only away from their defaults (off, 1):
+            // Mono's SerialPort implements neither and throws on any set.
+            if (Settings.DiscardNull)
+                SerialPort.DiscardNull = true;
             SerialPort.DtrEnable = Settings.DtrEnable;
 
             // An enum value not listed here leaves the port encoding unchanged.
@@ -334,7 +337,8 @@ namespace Chipmunk.Plugins.Serial
             // character and terminator modes.
             SerialPort.ReadBufferSize = Settings.ReadBufferSize;              
             SerialPort.ReadTimeout = Settings.ReadTimeout;
-            SerialPort.ReceivedBytesThreshold = Settings.ReceivedBytesThreshold;
+            if (Settings.ReceivedBytesThreshold != 1)
+                SerialPort.ReceivedBytesThreshold = Settings.ReceivedBytesThreshold;
             SerialPort.RtsEnable = Settings.RtsEnable;
             SerialPort.StopBits = Settings.StopBits;
             SerialPort.WriteBufferSize = Settings.WriteBufferSize;

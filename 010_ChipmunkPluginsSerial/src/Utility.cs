@@ -25,7 +25,7 @@ namespace Chipmunk.Plugins.Serial
 
 		public static string ConvertAsciiStringToHexString(string asciiString)
 		{
-			byte[] asciiBytes = Encoding.ASCII.GetBytes(asciiString);
+			byte[] asciiBytes = System.Text.Encoding.ASCII.GetBytes(asciiString);
 			return ConvertBytesToHexString(asciiBytes);
 		}
 		public static string ConvertBytesToHexString(byte[] bytes, int startIndex, int length)
@@ -55,7 +55,7 @@ namespace Chipmunk.Plugins.Serial
 			// An empty array returns an empty string at once.
 			if (bytes.Length > 0) 
 			{
-				return Encoding.ASCII.GetString(bytes);
+				return System.Text.Encoding.ASCII.GetString(bytes);
 			} 
 			else 
 			{

@@ -284,6 +284,8 @@ namespace Chipmunk.Plugins.TCPClient {
                     // The stream is closed before the client that owns it.
                     stream.Close();
                     this.client.Close();
+                    // A closed TcpClient cannot connect again, so Connect makes a new one.
+                    this.client = null;
                     if (this.clientDisconnect != null) {
                         var e = new ChipmunkClientEventArgs(ipAddress, port);
                         e.HostName = this.HostName;
@@ -387,9 +389,10 @@ namespace Chipmunk.Plugins.TCPClient {
             int bytesRead = 0;
             NetworkStream stream = null;
             try {
-                // If the client was closed or nulled, the loop stops without raising any event.
-                if (client != null && client.Connected) {
-                    stream = (NetworkStream) result.AsyncState;
+                // If the client was closed or nulled, the loop stops without raising any event. So
+                // does a read left from an earlier connection, which must not end the current one.
+                stream = (NetworkStream) result.AsyncState;
+                if (client != null && client.Connected && stream == client.GetStream()) {
                     bytesRead = stream.EndRead(result);
                     // A zero-byte read means the server closed the connection, so the read loop
                     // ends here.

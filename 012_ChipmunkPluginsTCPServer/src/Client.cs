@@ -109,10 +109,13 @@ namespace Chipmunk.Plugins.TCPServer
             {
                 if (ClientSocket != null)
                 {
-                    // Shutdown ends both directions before Close. The finally still closes the
-                    // socket if Shutdown throws on an already broken connection.
+                    // Shutdown ends both directions before Close. On a connection the peer has
+                    // already broken (reset) it throws; that is caught so the client is still closed.
                     ClientSocket.Shutdown(SocketShutdown.Both);
                 }
+            }
+            catch (SocketException)
+            {
             }
             finally
             {

@@ -75,22 +75,22 @@ namespace Chipmunk.Plugins.TCPServer
                     this.tcpMessage = String.Empty;
                     SendBytes(new byte[] { 126, 69, 82, 82, 79, 82, 32, 35, 49, 32, 48, 32, 79, 75, 4 });
                 }
-                else if (this.tcpMessage.IndexOf((char) 4) > -1)
+                else
                 {
-                    // Splits at the first byte 4 only, so one message is handled per read.
-                    // Example: "A␄B␄" processes A and keeps "B␄" for later.
-                    string[] segments = this.tcpMessage.Split(new char[] { (char) 4 }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    // Handles every message ended by byte 4 in the buffer, and keeps the rest for
+                    // the next read. Example: "A␄B␄C" processes A and B and keeps "C". An empty
+                    // message (a lone byte 4) is skipped.
+                    while (this.tcpMessage.IndexOf((char) 4) > -1)
+                    {
+                        string[] segments = this.tcpMessage.Split(new char[] { (char) 4 }, 2);
 
-                    ProcessMessage(segments[0]);
+                        if (segments[0].Length > 0)
+                        {
+                            ProcessMessage(segments[0]);
+                        }
 
-					if(segments.Length > 1)
-					{						
-						this.tcpMessage = segments[1];
-					}
-					else
-					{						
-						this.tcpMessage = String.Empty;
-					}
+                        this.tcpMessage = segments[1];
+                    }
                 }
             }
 

@@ -353,7 +353,7 @@ namespace Chipmunk.Remote.Universal {
                         // control.
                         if (this.Name == variable.Name) {
                             this.Text = variable.Value;
-                            break;
+                            continue;
                         }
                         this.SetControlText(this, variable.Name, variable.Value);
                     }

@@ -25,7 +25,19 @@ namespace NorsaVio
 		/// <summary>
 		/// Serial Module.
 		/// </summary>
-		Serial	= 3			
+		Serial	= 3,
+		/// <summary>
+		/// Serial port command.
+		/// </summary>
+		SerialPort	= 4,
+		/// <summary>
+		/// IR port command.
+		/// </summary>
+		IRRelay	= 5,
+		/// <summary>
+		/// IR command sent as raw text, waiting for the reply.
+		/// </summary>
+		IRFile	= 6
 	}
 
 	/// <summary>
@@ -44,7 +56,15 @@ namespace NorsaVio
 		/// <summary>
 		///  Unknown connector type.
 		/// </summary>
-		Unknown		= 2		
+		Unknown		= 2,
+		/// <summary>
+		/// IR out connection.
+		/// </summary>
+		IR			= IROut,
+		/// <summary>
+		/// Sensor (digital input) connection.
+		/// </summary>
+		Sensor		= DigitalIn
 	}	         	 	  	
 
 	/// <summary>

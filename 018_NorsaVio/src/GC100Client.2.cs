@@ -279,12 +279,11 @@ namespace NorsaVio
 
 							byte[] buffer = command.Bytes;
 
+							// Reset before BeginSend, so a quick reply is not cleared.
+							receiveDone.Reset();
+
 							socket.BeginSend(buffer, 0, buffer.Length, SocketFlags.None,
 								new   AsyncCallback(OnEndSend), command.ToString());
-
-							// Reset after BeginSend; a reply signalled in between would be cleared
-							// and the wait would run to its timeout.
-							receiveDone.Reset();
 
 							if (!(receiveDone.WaitOne(command.Timeout, false)))
 							{																																
@@ -583,8 +582,9 @@ namespace NorsaVio
 					//begin receiving again. 
 					AsyncCallback endRecieve = new AsyncCallback(OnEndReceive);
 					// Re-armed after processing, so responses are handled strictly one at a time
-					// on this callback.
-					socket.BeginReceive(Buffer, 0, Buffer.Length, SocketFlags.None, endRecieve, null);
+					// on this callback. A disconnect while processing has closed the socket.
+					try { socket.BeginReceive(Buffer, 0, Buffer.Length, SocketFlags.None, endRecieve, null); }
+					catch(Exception e2) {Trace.WriteLine(e2.ToString()); }
 				}
 				else if (connected)
 				{

@@ -387,11 +387,11 @@ namespace NorsaVio
 			// 103, written as "0067".
 			freqTmp = 41450/(freq/100);
 			freqstr = freqTmp.ToString("X04");
-			// Counts pairs after the two header fields; the Pronto header here has no repeat
-			// count, unlike ConvertGCToPronto.
+			// Counts pairs after the two header fields; they form the once sequence and the
+			// repeat count is 0000.
 			len = (int)(array.Length-2)/2;
 			lenstr = len.ToString("X04");
-			out_str=out_str+freqstr+" "+lenstr;
+			out_str=out_str+freqstr+" "+lenstr+" 0000";
 			for (kk=2;kk<array.Length;kk++) {
 				// An empty field, including one left by a trailing comma, throws instead of being
 				// skipped.

@@ -54,7 +54,6 @@ namespace Chipmunk.CommandTree
 
             foreach (CommandTreeComponent comp in commandTreeComponents)
             {
-                comp.Parent = command;
                 command.Add(comp.Clone());
             }
 

@@ -66,7 +66,6 @@ namespace Chipmunk.CommandTree
 
             foreach (CommandTreeComponent comp in commandTreeComponents)
             {
-                comp.Parent = evt;
                 evt.Add(comp.Clone());
             }
 

@@ -44,9 +44,6 @@ namespace Chipmunk.CommandTree
 
             foreach (CommandTreeComponent comp in commandTreeComponents)
             {
-                // Each child's Parent is set to the new folder before that child is cloned, so the
-                // original child now points at the copy.
-                comp.Parent = folder;
                 folder.Add(comp.Clone());
             }
 

@@ -58,9 +58,6 @@ namespace Chipmunk.CommandTree
 
             foreach (CommandTreeComponent comp in commandTreeComponents)
             {
-                // The child's Parent is moved to the copy before the child is cloned, and it stays
-                // there after the clone.
-                comp.Parent = macro;
                 macro.Add(comp.Clone());
             }
 

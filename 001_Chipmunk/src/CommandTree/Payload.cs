@@ -192,7 +192,6 @@ namespace Chipmunk.CommandTree
 
             foreach (CommandTreeComponent comp in commandTreeComponents)
             {
-                comp.Parent = payload;
                 payload.Add(comp.Clone());
             }
 

@@ -215,9 +215,9 @@ namespace Chipmunk.Common
 			get { return PropertyService.GetInstance() ; }
 		}
 
-		internal static PropertyManager PropertyPageManager
+		internal static Chipmunk.PropertyManager PropertyPageManager
 		{
-			get	{ return PropertyManager.GetInstance() ; }
+			get	{ return Chipmunk.PropertyManager.GetInstance() ; }
 		}
 
 		internal static System.Version AssemblyVersion

@@ -51,7 +51,7 @@ namespace Chipmunk.Factory
             payload.Add(GetVariable("Executable", string.Empty));
             payload.Add(GetVariable("Parameters", string.Empty));
             payload.Add(GetVariable("Windowless", string.Empty));
-            payload.Add(GetVariable("WindowState", string.Empty));
+            payload.Add(GetVariable("WindowState", ProcessWindowStyle.Normal.ToString()));
             payload.Add(GetVariable("Wait", string.Empty));
             payload.Add(GetVariable("Timeout", string.Empty));
             payload.Add(GetVariable("SuppressErrors", string.Empty));

@@ -246,6 +246,7 @@ namespace Chipmunk.Windows.Forms
             item.ShortcutKeys = Keys.Control | Keys.T;
             item.ShowShortcutKeys = true;
             item.MenuItemType = MenuItemType.Other;
+            item.EventHandler = new EventHandler(treeview.ToggleSetting);
             this.MenuItemCollection.Add(item as ToolStripItem);
 
             item = new CommandMenuItem();
@@ -254,14 +255,19 @@ namespace Chipmunk.Windows.Forms
             item.Image = Properties.Resources.Run;
             item.ShowShortcutKeys = true;
             item.MenuItemType = MenuItemType.Other;
+            item.EventHandler = new EventHandler(treeview.TestRun);
             this.MenuItemCollection.Add(item as ToolStripItem);
 
             item = new CommandMenuItem();
             item.Text = "Visualize";
             item.Image = Properties.Resources.Visualize;
             item.MenuItemType = MenuItemType.Other;
-            item.DropDownItems.Add(new CommandMenuItem("Xml", Properties.Resources.Internet, MenuItemType.Other));
-            item.DropDownItems.Add(new CommandMenuItem("Lua", Properties.Resources.Lua, MenuItemType.Other));
+            CommandMenuItem xml = new CommandMenuItem("Xml", Properties.Resources.Internet, MenuItemType.Other);
+            xml.EventHandler = new EventHandler(treeview.VisualizeXml);
+            item.DropDownItems.Add(xml);
+            CommandMenuItem lua = new CommandMenuItem("Lua", Properties.Resources.Lua, MenuItemType.Other);
+            lua.EventHandler = new EventHandler(treeview.VisualizeLua);
+            item.DropDownItems.Add(lua);
             this.MenuItemCollection.Add(item as ToolStripItem);
         }
         #endregion

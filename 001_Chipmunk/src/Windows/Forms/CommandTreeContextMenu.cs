@@ -131,7 +131,8 @@ namespace Chipmunk.Windows.Forms
                 ImageTransparentColor = Color.Magenta,
                 ShortcutKeys = Keys.I | Keys.Control, 
                 ShowShortcutKeys = true, 
-                MenuItemType = MenuItemType.Other
+                MenuItemType = MenuItemType.Other,
+                EventHandler = new System.EventHandler(commandTreeView.ImportFolder)
             };
             Items.Add(menuItem);
 			menuItem = new CommandMenuItem();
@@ -141,6 +142,7 @@ namespace Chipmunk.Windows.Forms
 			menuItem.ShortcutKeys = Keys.E | Keys.Control;
 			menuItem.ShowShortcutKeys = true;
 			menuItem.MenuItemType = Common.MenuItemType.Other;
+			menuItem.EventHandler = new System.EventHandler(commandTreeView.ExportFolder);
 			this.Items.Add(menuItem);
 		}
 

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using Chipmunk.Common;
 using Chipmunk.Interfaces;
-using Chipmunk.Interop;
 
 namespace Chipmunk.Windows.Forms
 {

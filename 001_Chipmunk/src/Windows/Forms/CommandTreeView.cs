@@ -2,12 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using org.brainchild.lua;
 
 using Chipmunk.Interfaces;
 using Chipmunk.Windows.Forms;
 using Chipmunk.Common;
-using Chipmunk.Forms;
 
 namespace Chipmunk.Windows.Forms
 {
@@ -350,6 +348,140 @@ namespace Chipmunk.Windows.Forms
 			this.SelectedNode = this.Nodes[0];
 			base.EndUpdate();
 		}
+        internal void ToggleSetting( object sender, EventArgs e )
+		{
+			EventService.GetInstance().ResetAllToggles();
+		}
+        internal void TestRun( object sender, EventArgs e )
+		{
+			CommandTreeNode node = this.SelectedNode as CommandTreeNode;
+			if ( node != null && node.CommandTreeComponent is ICommandTreeBranch )
+			{
+				EventService.GetInstance().TestRunAsync( (ICommandTreeBranch)node.CommandTreeComponent, null );
+			}
+		}
+        internal void ImportFolder( object sender, EventArgs e )
+		{
+			FileIO.ImportFolder( this.SelectedNode );
+		}
+        internal void ExportFolder( object sender, EventArgs e )
+		{
+			CommandTreeNode node = this.SelectedNode as CommandTreeNode;
+			if ( node != null )
+			{
+				FileIO.ExportFolder( node.CommandTreeComponent as ICommandTreeBranch );
+			}
+		}
+		/// <summary>
+		/// Opens the editing dialog of a Chipmunk command for the selected Command node; the edited
+		/// payload replaces the node's payload. Cancel leaves it as it was.
+		/// </summary>
+        internal void EditCommand( Chipmunk.Factory.ChipmunkCommand chipmunkCommand )
+		{
+			CommandTreeNode node = this.SelectedNode as CommandTreeNode;
+			Chipmunk.CommandTree.Command command = node == null ? null : node.CommandTreeComponent as Chipmunk.CommandTree.Command;
+			if ( command == null )
+			{
+				return;
+			}
+
+			this.SetCommandPayload( chipmunkCommand.Launch( command ) );
+		}
+		/// <summary>
+		/// Makes payload the payload of the selected Command node, replacing the one it had; null
+		/// (a cancelled dialog) leaves it as it was.
+		/// </summary>
+        internal void SetCommandPayload( Chipmunk.CommandTree.Payload payload )
+		{
+			CommandTreeNode node = this.SelectedNode as CommandTreeNode;
+			Chipmunk.CommandTree.Command command = node == null ? null : node.CommandTreeComponent as Chipmunk.CommandTree.Command;
+			if ( command == null || payload == null )
+			{
+				return;
+			}
+
+			Chipmunk.CommandTree.Payload old = command.GetPayload();
+			if ( old != null )
+			{
+				command.Remove( old );
+			}
+			command.Add( payload );
+			StateService.CommandTreeChanged = true;
+		}
+		/// <summary>
+		/// Makes payload the payload of the selected Event node, replacing the one it had.
+		/// </summary>
+        internal void SetEventPayload( Chipmunk.CommandTree.Payload payload )
+		{
+			CommandTreeNode node = this.SelectedNode as CommandTreeNode;
+			Chipmunk.CommandTree.Event e = node == null ? null : node.CommandTreeComponent as Chipmunk.CommandTree.Event;
+			if ( e == null )
+			{
+				return;
+			}
+
+			Chipmunk.CommandTree.Payload old = e.GetPayload();
+			if ( old != null )
+			{
+				e.Remove( old );
+			}
+			e.Add( payload );
+			StateService.CommandTreeChanged = true;
+		}
+		/// <summary>
+		/// Writes the XML of the selected item as HTML through the XmlXsl style sheet that ships
+		/// beside Chipmunk.exe, and opens it in the browser.
+		/// </summary>
+        internal void VisualizeXml( object sender, EventArgs e )
+		{
+			CommandTreeNode node = this.SelectedNode as CommandTreeNode;
+			if ( node == null )
+			{
+				return;
+			}
+
+			System.IO.StringWriter xml = new System.IO.StringWriter();
+			using ( System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create( xml ) )
+			{
+				node.CommandTreeComponent.ToXml( writer );
+			}
+
+			System.Xml.Xsl.XslCompiledTransform transform = new System.Xml.Xsl.XslCompiledTransform();
+			transform.Load( System.IO.Path.Combine( Application.StartupPath, Chipmunk.Properties.Settings.Default.XmlXsl ) );
+
+			string file = System.IO.Path.Combine( System.IO.Path.GetTempPath(), "Chipmunk-" + node.ID + "." + VisualizeFormat.Html.ToString().ToLower() );
+			using ( System.Xml.XmlReader reader = System.Xml.XmlReader.Create( new System.IO.StringReader( xml.ToString() ) ) )
+			using ( System.Xml.XmlWriter html = System.Xml.XmlWriter.Create( file, transform.OutputSettings ) )
+			{
+				transform.Transform( reader, html );
+			}
+
+			System.Diagnostics.Process.Start( file );
+		}
+		/// <summary>
+		/// Shows the Lua form of the selected macro, command or event in the script editor.
+		/// </summary>
+        internal void VisualizeLua( object sender, EventArgs e )
+		{
+			CommandTreeNode node = this.SelectedNode as CommandTreeNode;
+			IScriptable scriptable = node == null ? null : node.CommandTreeComponent as IScriptable;
+			if ( scriptable != null )
+			{
+				PluginHost.GetInstance().LaunchLuaScriptEditor( scriptable.ToLuaScript() );
+			}
+		}
+		private void CommandTreeView_NodeMouseDoubleClick( object sender, TreeNodeMouseClickEventArgs e )
+		{
+			// A command node holding a Chipmunk command payload opens that command's dialog.
+			CommandTreeNode node = e.Node as CommandTreeNode;
+			Chipmunk.CommandTree.Command command = node == null ? null : node.CommandTreeComponent as Chipmunk.CommandTree.Command;
+			Chipmunk.CommandTree.Payload payload = command == null ? null : command.GetPayload();
+			if ( payload != null && payload.DeviceID == 0 && Enum.IsDefined( typeof( CommandType ), payload.EventString ) )
+			{
+				this.SelectedNode = node;
+				this.EditCommand( StateService.ChipmunkCommands[ (CommandType)Enum.Parse( typeof( CommandType ), payload.EventString ) ] );
+			}
+		}
 		#endregion
 		#endregion
 
@@ -401,6 +533,7 @@ namespace Chipmunk.Windows.Forms
             this.DragEnter += new System.Windows.Forms.DragEventHandler(this.CommandTreeView_DragEnter);
             this.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.CommandTreeView_ItemDrag);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(this.CommandTreeView_MouseDown);
+            this.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.CommandTreeView_NodeMouseDoubleClick);
             this.ResumeLayout(false);
 
         }

@@ -1,0 +1,11 @@
+using System;
+using System.Windows.Forms;
+
+namespace Chipmunk.Remote.Universal {
+    internal static class Program {
+        [STAThread]
+        private static void Main() {
+            Application.Run(new Form1());
+        }
+    }
+}
