@@ -16,6 +16,11 @@ user_data="${XDG_CONFIG_HOME:-$HOME/.config}/QuaroTra/QuaroTra Controller/2.0.0.
 # build/Plugins holds IChipmunkPlugins, IAppDomainPlugins and Lua (the Chipmunk Lua module).
 mkdir -p "$user_data/Plugins"
 cp -r -u build/Plugins/. "$user_data/Plugins/"
+# The machine-wide copy (Application.CommonAppDataPath/Plugins) that Loader copies from on a first run.
+common_data="/usr/share/QuaroTra/QuaroTra Controller/2.0.0.0"
+if mkdir -p "$common_data/Plugins" 2>/dev/null; then
+    cp -r -u build/Plugins/. "$common_data/Plugins/"
+fi
 
 export MONO_IOMAP=all
 # the native stand-ins (libkernel32.so) lie in build/; plugins load from a shadow copy elsewhere

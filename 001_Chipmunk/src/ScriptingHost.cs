@@ -297,6 +297,8 @@ namespace Chipmunk
 		{
 			try
 			{
+				// NLua hands strings over as ASCII unless told otherwise; payloads and scripts carry any text.
+				lua.State.Encoding = System.Text.Encoding.UTF8;
 				lua.NewTable("Chipmunk");
 				lua.NewTable("Chipmunk.LastPayload");
 				lua.NewTable("Chipmunk.Plugins");

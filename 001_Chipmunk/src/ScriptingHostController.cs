@@ -59,7 +59,7 @@ namespace Chipmunk
 
 			#region Scripting Host
 
-			public void Print(object[] varargs)
+			public void Print(params object[] varargs)
 			{
 				if (parent.LuaPrint != null)
 				{

@@ -127,11 +127,12 @@ namespace Chipmunk.Plugins.TCPServer
                     // Release unmanaged Resources 
                     if (listening)
                     {
-                        // This loop ends only because each client's Dispose calls its destroyer,
-                        // RemoveClient, which takes it out of this list.
-                        while (this.clients.Count > 0)
+                        // Each client's Dispose calls its destroyer, RemoveClient, which takes it
+                        // out of this list; a copy is walked, as a client also drops itself on
+                        // its own thread when its peer disconnects.
+                        foreach (Client client in this.clients.ToArray())
                         {
-                            this.clients[0].Dispose();
+                            client.Dispose();
                         }
                         if (ListenSocket != null)
                         {
@@ -219,9 +220,9 @@ namespace Chipmunk.Plugins.TCPServer
                     return;
                 }
                 // Clients are closed before the listening socket.
-                while (this.clients.Count > 0)
+                foreach (Client client in this.clients.ToArray())
                 {
-                    this.clients[0].Dispose();
+                    client.Dispose();
                 }
                 try
                 {

@@ -39,8 +39,9 @@ namespace UUIRTDrv
 		public readonly int FirmwareVersion = 0x0109;
 		public readonly DateTime FirmwareDate = new DateTime(2006, 6, 1);
 		public uint Config = ConfigLedRx | ConfigLedTx;
-		/// <summary>Time between two steps of a learn's progress.</summary>
-		public int LearnStepMilliseconds = 30;
+		/// <summary>Time between two steps of a learn's progress: a hand's pace (3 s a learn) when
+		/// tried in a running program, so that Accept Burst and Abort can be clicked.</summary>
+		public int LearnStepMilliseconds = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("USBUIRT_STUB_FOLDER")) ? 30 : 300;
 
 		ReceiveCallback receive;
 		volatile bool learning;

@@ -122,5 +122,30 @@ namespace Chipmunk.Tests.Lua
 			Assert.StartsWith("Lua Error:", result.ToString());
 			Assert.Contains("broken", result.ToString());
 		}
+
+		[Fact]
+		public void PrintHandsAllItsArgumentsToThePrintListeners()
+		{
+			object[] printed = null;
+			ScriptingHostEventHandler listener = (sender, e) => printed = e.ReturnValues;
+			ScriptingHost.GetInstance().LuaPrint += listener;
+			try
+			{
+				Run("Chipmunk.Controller:Print('a', 2)");
+			}
+			finally
+			{
+				ScriptingHost.GetInstance().LuaPrint -= listener;
+			}
+
+			Assert.Equal(2, printed.Length);
+			Assert.Equal("a", printed[0]);
+		}
+
+		[Fact]
+		public void TextBeyondAsciiPassesThroughLuaUnchanged()
+		{
+			Assert.Equal("Gr\u00fc\u00dfe \u00a9", Run("return 'Gr\u00fc\u00dfe \u00a9'")[0]);
+		}
 	}
 }

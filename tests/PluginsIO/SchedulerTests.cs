@@ -37,7 +37,8 @@ namespace Chipmunk.Tests.PluginsIO
 			TestPluginHost host = new TestPluginHost();
 			TestProperties settings = new TestProperties();
 			DateTime now = DateTime.Now;
-			DateTime start = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second).AddSeconds(1);
+			// More than a second ahead, so that no schedule is already past when it is restored.
+			DateTime start = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second).AddSeconds(2);
 			Program plugin = LoadPlugin(host, settings,
 				new OneTimeSchedule("once", start),
 				new IntervalSchedule("every", start, 30, TimeSpan.Zero, new TimeSpan(23, 59, 59)),
@@ -48,7 +49,7 @@ namespace Chipmunk.Tests.PluginsIO
 			{
 				foreach (string name in new string[] { "once", "every", "daily", "weekly", "monthly" })
 				{
-					Assert.NotNull(host.WaitForEvent(name, 4000));
+					Assert.NotNull(host.WaitForEvent(name));
 					Assert.Equal(5, host.Events.Find(p => p.EventString == name).DeviceID);
 				}
 
