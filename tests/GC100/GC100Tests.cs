@@ -198,32 +198,5 @@ namespace Chipmunk.Tests.GC100
 			Assert.True(Utility.CCFValid(pronto));
 			Assert.False(Utility.CCFValid("0000 0000 0002 0000 0010 0020"));
 		}
-
-		/// <summary>
-		/// Keeps a settings object as XML between saving and loading, as the program's settings
-		/// file does.
-		/// </summary>
-		private class TestProperties : IProperties
-		{
-			private readonly Dictionary<string, XmlElement> stored = new Dictionary<string, XmlElement>();
-			public event PropertyEventHandler PropertyChanged;
-			public bool ContainsKey(string key) { return stored.ContainsKey(key); }
-			public IXmlPersistable GetProperty(string key, IXmlPersistable defaultValue) { return stored.ContainsKey(key) ? defaultValue.CreateFromXml(stored[key]) : defaultValue; }
-			public void SetProperty(string key, IXmlPersistable value) { stored[key] = value.WriteToXml(new XmlDocument()); }
-			public byte GetProperty(string key, byte defaultValue) { throw new NotSupportedException(); }
-			public short GetProperty(string key, short defaultValue) { throw new NotSupportedException(); }
-			public int GetProperty(string key, int defaultValue) { throw new NotSupportedException(); }
-			public long GetProperty(string key, long defaultValue) { throw new NotSupportedException(); }
-			public bool GetProperty(string key, bool defaultValue) { throw new NotSupportedException(); }
-			public string GetProperty(string key, string defaultValue) { throw new NotSupportedException(); }
-			public Enum GetProperty(string key, Enum defaultValue) { throw new NotSupportedException(); }
-			public void SetProperty(string key, byte value) { throw new NotSupportedException(); }
-			public void SetProperty(string key, short value) { throw new NotSupportedException(); }
-			public void SetProperty(string key, int value) { throw new NotSupportedException(); }
-			public void SetProperty(string key, long value) { throw new NotSupportedException(); }
-			public void SetProperty(string key, bool value) { throw new NotSupportedException(); }
-			public void SetProperty(string key, string value) { throw new NotSupportedException(); }
-			public void SetProperty(string key, Enum value) { throw new NotSupportedException(); }
-		}
 	}
 }

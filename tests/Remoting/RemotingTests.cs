@@ -29,7 +29,11 @@ namespace Chipmunk.Tests.Remoting
 			TestPluginHost host = new TestPluginHost();
 			Server plugin = new Server();
 			plugin.PluginHost = host;
-			plugin.LoadSettings(new TestProperties { { "ClientPort", clientPort }, { "ListenerPort", listenerPort }, { "Enabled", true } });
+			TestProperties settings = new TestProperties();
+			settings.SetProperty("ClientPort", clientPort);
+			settings.SetProperty("ListenerPort", listenerPort);
+			settings.SetProperty("Enabled", true);
+			plugin.LoadSettings(settings);
 
 			// The remote as ChipmunkRemoteUniversal starts it.
 			List<IPayload> received = new List<IPayload>();
@@ -213,30 +217,5 @@ namespace Chipmunk.Tests.Remoting
 			}
 			return condition();
 		}
-	}
-
-	/// <summary>
-	/// Plugin settings as the host hands them to LoadSettings.
-	/// </summary>
-	public class TestProperties : Dictionary<string, object>, IProperties
-	{
-		public event PropertyEventHandler PropertyChanged;
-		private T Get<T>(string key, T defaultValue) { object value; return TryGetValue(key, out value) ? (T)value : defaultValue; }
-		public IXmlPersistable GetProperty(string key, IXmlPersistable defaultValue) { return Get(key, defaultValue); }
-		public byte GetProperty(string key, byte defaultValue) { return Get(key, defaultValue); }
-		public short GetProperty(string key, short defaultValue) { return Get(key, defaultValue); }
-		public int GetProperty(string key, int defaultValue) { return Get(key, defaultValue); }
-		public long GetProperty(string key, long defaultValue) { return Get(key, defaultValue); }
-		public bool GetProperty(string key, bool defaultValue) { return Get(key, defaultValue); }
-		public string GetProperty(string key, string defaultValue) { return Get(key, defaultValue); }
-		public Enum GetProperty(string key, Enum defaultValue) { return Get(key, defaultValue); }
-		public void SetProperty(string key, IXmlPersistable value) { this[key] = value; }
-		public void SetProperty(string key, byte value) { this[key] = value; }
-		public void SetProperty(string key, short value) { this[key] = value; }
-		public void SetProperty(string key, int value) { this[key] = value; }
-		public void SetProperty(string key, long value) { this[key] = value; }
-		public void SetProperty(string key, bool value) { this[key] = value; }
-		public void SetProperty(string key, string value) { this[key] = value; }
-		public void SetProperty(string key, Enum value) { this[key] = value; }
 	}
 }

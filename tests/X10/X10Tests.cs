@@ -18,7 +18,7 @@ namespace Chipmunk.Tests.X10
 			string portPath = Path.GetTempFileName();
 			Program plugin = new Program();
 			plugin.PluginHost = new TestPluginHost();
-			Settings settings = new Settings();
+			TestProperties settings = new TestProperties();
 			settings.SetProperty("Port", portPath);
 			settings.SetProperty("Connected", true);
 			plugin.LoadSettings(settings);
@@ -122,33 +122,6 @@ namespace Chipmunk.Tests.X10
 			using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 			using (StreamReader reader = new StreamReader(stream))
 				return reader.ReadToEnd().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-		}
-
-		/// <summary>
-		/// Plugin settings as the host keeps them, for the keys the plugin uses.
-		/// </summary>
-		private class Settings : IProperties
-		{
-			private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-			public event PropertyEventHandler PropertyChanged;
-			public bool ContainsKey(string key) { return values.ContainsKey(key); }
-			private T Get<T>(string key, T defaultValue) { return values.ContainsKey(key) ? (T)values[key] : defaultValue; }
-			public IXmlPersistable GetProperty(string key, IXmlPersistable defaultValue) { return Get(key, defaultValue); }
-			public byte GetProperty(string key, byte defaultValue) { return Get(key, defaultValue); }
-			public short GetProperty(string key, short defaultValue) { return Get(key, defaultValue); }
-			public int GetProperty(string key, int defaultValue) { return Get(key, defaultValue); }
-			public long GetProperty(string key, long defaultValue) { return Get(key, defaultValue); }
-			public bool GetProperty(string key, bool defaultValue) { return Get(key, defaultValue); }
-			public string GetProperty(string key, string defaultValue) { return Get(key, defaultValue); }
-			public Enum GetProperty(string key, Enum defaultValue) { return Get(key, defaultValue); }
-			public void SetProperty(string key, IXmlPersistable value) { values[key] = value; }
-			public void SetProperty(string key, byte value) { values[key] = value; }
-			public void SetProperty(string key, short value) { values[key] = value; }
-			public void SetProperty(string key, int value) { values[key] = value; }
-			public void SetProperty(string key, long value) { values[key] = value; }
-			public void SetProperty(string key, bool value) { values[key] = value; }
-			public void SetProperty(string key, string value) { values[key] = value; }
-			public void SetProperty(string key, Enum value) { values[key] = value; }
 		}
 	}
 }

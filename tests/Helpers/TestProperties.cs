@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Chipmunk.Plugins.Interfaces;
 
-namespace Chipmunk.Tests.PluginsIO
+namespace Chipmunk.Tests.Helpers
 {
 	/// <summary>
 	/// Plugin settings as the program keeps them across a restart: a persistable value is stored as
