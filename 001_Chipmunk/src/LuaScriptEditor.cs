@@ -54,10 +54,25 @@ namespace Chipmunk
             get { return editor.Text.Replace("\r\n", "\n"); }
         }
 
+        /// <summary>
+        /// Runs the script; what it prints through Chipmunk.Controller:Print is shown above its
+        /// result.
+        /// </summary>
         private void buttonRun_Click(object sender, EventArgs e)
         {
-            ScriptingHostEventArgs result = scriptingHost.DoStringInternal(Script);
-            MessageBox.Show(this, result.ToString(), Text);
+            System.Text.StringBuilder printed = new System.Text.StringBuilder();
+            ScriptingHostEventHandler print = delegate(object s, ScriptingHostEventArgs p) { printed.AppendLine(p.Print()); };
+            scriptingHost.LuaPrint += print;
+            ScriptingHostEventArgs result;
+            try
+            {
+                result = scriptingHost.DoStringInternal(Script);
+            }
+            finally
+            {
+                scriptingHost.LuaPrint -= print;
+            }
+            MessageBox.Show(this, printed.ToString() + result.ToString(), Text);
         }
     }
 }

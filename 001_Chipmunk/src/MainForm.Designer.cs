@@ -56,7 +56,8 @@ namespace Chipmunk
                 new System.Windows.Forms.ToolStripMenuItem("Dawn/D&usk...", global::Chipmunk.Properties.Resources.SunriseSunset, new System.EventHandler(this.dawnDuskToolStripMenuItem_Click)),
                 new System.Windows.Forms.ToolStripSeparator(),
                 new System.Windows.Forms.ToolStripMenuItem("Lua &Variables...", global::Chipmunk.Properties.Resources.Lua, new System.EventHandler(this.luaVariablesToolStripMenuItem_Click)),
-                new System.Windows.Forms.ToolStripMenuItem("Lua &Environment...", global::Chipmunk.Properties.Resources.Lua, new System.EventHandler(this.luaEnvironmentToolStripMenuItem_Click))});
+                new System.Windows.Forms.ToolStripMenuItem("Lua &Environment...", global::Chipmunk.Properties.Resources.Lua, new System.EventHandler(this.luaEnvironmentToolStripMenuItem_Click)),
+                new System.Windows.Forms.ToolStripMenuItem("&Reset Scripting Engine", global::Chipmunk.Properties.Resources.Lua, new System.EventHandler(this.resetScriptingEngineToolStripMenuItem_Click))});
             this.helpToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
                 new System.Windows.Forms.ToolStripMenuItem("&Feedback...", global::Chipmunk.Properties.Resources.mail, new System.EventHandler(this.feedbackToolStripMenuItem_Click)),
                 new System.Windows.Forms.ToolStripMenuItem("&About...", global::Chipmunk.Properties.Resources.Information, new System.EventHandler(this.aboutToolStripMenuItem_Click))});

@@ -396,6 +396,11 @@ namespace Chipmunk
             viewer.Activate();
         }
 
+        private void resetScriptingEngineToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            ScriptingHost.GetInstance().ResetScriptingEngine();
+        }
+
         private void feedbackToolStripMenuItem_Click(object sender, EventArgs e)
         {
             using (Feedback dialog = new Feedback())

@@ -49,7 +49,9 @@ namespace Chipmunk
         /// </summary>
         internal static void Close(CloseSplashSource source)
         {
-            Run(delegate(SplashForm form) { form.Close(); });
+            // Mono ignores Close while a modal dialog (the bad command tree file's message box)
+            // has disabled the splash screen, which then stayed open for good
+            Run(delegate(SplashForm form) { form.Close(); if (!form.IsDisposed) { form.Dispose(); } });
             lock (syncRoot)
             {
                 splash = null;
