@@ -200,8 +200,15 @@ namespace Chipmunk.Plugins.Framework
 
             if (plugins != null)
             {
-                // Dropping the reference does not unload the assembly from the host domain; only
-                // the plugin list empties.
+                // Each plugin that is IDisposable releases its ports, sockets and threads before
+                // the list empties; dropping the reference does not unload the assembly from the
+                // host domain.
+                foreach (LoadedPlugin loadedPlugin in plugins)
+                {
+                    IDisposable disposable = loadedPlugin.Plugin as IDisposable;
+                    if (disposable != null)
+                        disposable.Dispose();
+                }
                 assembly = null;
                 plugins.Clear();
                 GC.Collect();

@@ -179,9 +179,15 @@ namespace Chipmunk.Plugins.Framework
 
             if (plugins != null)
             {
+                // Each plugin that is IDisposable is disposed before the list empties; the
+                // assembly itself stays loaded until its domain is unloaded.
+                foreach (LoadedPlugin loadedPlugin in plugins)
+                {
+                    IDisposable disposable = loadedPlugin.Plugin as IDisposable;
+                    if (disposable != null)
+                        disposable.Dispose();
+                }
                 assembly = null;
-                // Clearing drops the references only; the assembly itself stays loaded until its
-                // domain is unloaded.
                 plugins.Clear();
                 assemblyFile = "";
                 GC.Collect();

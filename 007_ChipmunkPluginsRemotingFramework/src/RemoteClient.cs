@@ -528,7 +528,12 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		{
 			if(udpSender != null)
 			{
-			     udpSender.Close();
+				// A listener's distribute thread and Stop both close it; two closes at once throw
+				// under Mono, one after the other do not.
+				lock(udpSender)
+				{
+					udpSender.Close();
+				}
 			}//if
 		} //CloseSender
 

@@ -8,7 +8,7 @@ namespace Chipmunk.Plugins.Scheduler
     /// Implements a plugin to act as an interval and occasional scheduler
     /// </summary>
     [Serializable()]
-    public class Program : IChipmunkPlugin
+    public class Program : IChipmunkPlugin, IDisposable
     {
         #region plugin's details and service constants
         /// <summary>

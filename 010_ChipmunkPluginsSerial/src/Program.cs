@@ -11,7 +11,7 @@ namespace Chipmunk.Plugins.Serial
 	/// Entry point the host loads; static state lets dialogs and ports reach the host and the
 	/// shared port list without holding an instance.
 	/// </summary>
-	public class Program : IChipmunkPlugin
+	public class Program : IChipmunkPlugin, IDisposable
 	{
 		#region Readonly
 		internal readonly DateTime 

@@ -13,7 +13,7 @@ namespace Chipmunk.Plugins.TCPServer
     /// Plug-in entry point. Settings, host and server are static, so every instance shares one
     /// server and one configuration.
     /// </summary>
-    public class Program : IChipmunkPlugin
+    public class Program : IChipmunkPlugin, IDisposable
     {
 		#region Fields
 
