@@ -274,9 +274,8 @@ namespace Chipmunk
 
 				if (e != null)
 				{
-					// Error is used as the idle state of an event (see the reset below), so an
-					// event at Error starts the run as Active.
-					if (e.Status == Status.Error)
+					// An event at Idle (see the reset below) starts the run as Active.
+					if (e.Status == Status.Idle)
 					{
 						Chipmunk.Common.StateService.Status = Status.Active;
 					}
@@ -309,6 +308,8 @@ namespace Chipmunk
                     d.BeginInvoke(loex.Message, "Loop Detection", new AsyncCallback(Utilities.InvokeMessageBoxCallback), null);
 
 					LoggingService.AddLogEntry("Goto Loop", loex.Message, Chipmunk.Common.LogEntryType.BugError);
+					// the run went wrong: the status stays at Error
+					return;
 				}
 
 				// reset macro status
@@ -323,8 +324,8 @@ namespace Chipmunk
                     // successfully completed; reset
                     else if (e.Status == Status.Active)
                     {
-                        e.Status = Status.Error;
-                        Chipmunk.Common.StateService.Status = Status.Error;
+                        e.Status = Status.Idle;
+                        Chipmunk.Common.StateService.Status = Status.Idle;
                     }
                     // something went wrong
                     else
@@ -335,7 +336,7 @@ namespace Chipmunk
                 // there was no event
                 else
                 {
-                    Chipmunk.Common.StateService.Status = Status.Error;
+                    Chipmunk.Common.StateService.Status = Status.Idle;
                 }
 			}			
 		}
@@ -626,8 +627,8 @@ namespace Chipmunk
 			// anti-repeat waiting period has elapsed after the macro has completed; reset
 			if (t.Event.Status == Status.OkToReset)
 			{
-				t.Event.Status = Status.Error;
-				Chipmunk.Common.StateService.Status = Status.Error;
+				t.Event.Status = Status.Idle;
+				Chipmunk.Common.StateService.Status = Status.Idle;
 			}
 			// anti-repeat waiting period has elapsed while the macro is still running
 			else if (t.Event.Status == Status.AntiRepeat)
@@ -816,7 +817,7 @@ namespace Chipmunk
 		private void InvokeProcessGate(ICommandTreeBranch ctc, ChipmunkExceptionHandler h)
 		{
 			ProcessGateInvoker pgi = new ProcessGateInvoker(ProcessGate);
-			// ProcessGate runs on a thread-pool thread with no event, so the status ends at Error.
+			// ProcessGate runs on a thread-pool thread with no event, so the status ends at Idle.
 			// Exceptions surface in EndProcessGateInvoke.
 			pgi.BeginInvoke(ctc, null, null, new AsyncCallback(EndProcessGateInvoke), h);
 		}

@@ -720,6 +720,8 @@ namespace Chipmunk
                 {
                     invoker.EndInvoke(result);
                 }
+                // loading is done, as Loader.Initialize sets it after the startup load
+                StateService.Status = Status.Idle;
                 Loader.GetInstance().SendOnChipmunkOpenEvent();
             }
             catch (Exception ex)

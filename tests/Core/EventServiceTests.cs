@@ -30,6 +30,23 @@ namespace Chipmunk.Tests.Core
 			ChipmunkProgram.SendEvent(EventType.OnChipmunkResume);
 
 			ChipmunkProgram.WaitUntil(() => target.Enabled);
+			// a run that completed leaves its event and Chipmunk idle
+			ChipmunkProgram.WaitUntil(() => macro.GetEvent().Status == Status.Idle && StateService.Status == Status.Idle);
+		}
+
+		[Fact]
+		public void RunWithAFailingCommandLeavesChipmunkAtError()
+		{
+			Command counter = ChipmunkProgram.Counter();
+			Macro macro = ChipmunkProgram.MacroOn(EventType.OnChipmunkDawn, counter,
+				ChipmunkProgram.CommandOf(CommandType.Wait, "-5"));
+			Root root = new Root();
+			root.Add(macro);
+			ChipmunkProgram.Use(root);
+
+			ChipmunkProgram.SendEvent(EventType.OnChipmunkDawn);
+
+			ChipmunkProgram.WaitUntil(() => counter.ToggleCurrent == 2 && StateService.Status == Status.Error);
 		}
 
 		[Fact]
@@ -54,7 +71,7 @@ namespace Chipmunk.Tests.Core
 			Assert.Equal(2, counter.ToggleCurrent);
 
 			// a repeat counts again once the anti-repeat timer has ended the wait
-			ChipmunkProgram.WaitUntil(() => macro.GetEvent().Status == Status.Error);
+			ChipmunkProgram.WaitUntil(() => macro.GetEvent().Status == Status.Idle);
 			ChipmunkProgram.SendEvent(EventType.OnChipmunkDusk);
 			ChipmunkProgram.WaitUntil(() => counter.ToggleCurrent == 3);
 		}
@@ -76,6 +93,7 @@ namespace Chipmunk.Tests.Core
 
 			Assert.Equal(3, counter.ToggleCurrent);
 			Assert.Equal(2, macro.ToggleCurrent);
+			Assert.Equal(Status.Idle, StateService.Status);
 			EventService.GetInstance().ResetAllToggles();
 			Assert.Equal(1, counter.ToggleCurrent);
 			Assert.Equal(1, macro.ToggleCurrent);
