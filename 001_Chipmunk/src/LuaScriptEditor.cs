@@ -19,7 +19,7 @@ namespace Chipmunk
             this.scriptingHost = scriptingHost;
             Text = "Lua Script Editor";
             Icon = Resources.AppIcon;
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.Manual;
             ClientSize = new Size(600, 400);
 
             editor.SetText(true, script);
@@ -44,6 +44,28 @@ namespace Chipmunk
 
             Controls.AddRange(new Control[] { editor, buttonRun, buttonOK, buttonCancel });
             CancelButton = buttonCancel;
+        }
+
+        /// <summary>
+        /// Takes the editor's size, state and place from the settings.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            Size = IsolatedStorage.Settings.EditorSize;
+            WindowState = IsolatedStorage.Settings.EditorState;
+            Location = IsolatedStorage.Settings.EditorLocation;
+            base.OnLoad(e);
+        }
+
+        /// <summary>
+        /// Puts the editor's size, state and place back into the settings.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            IsolatedStorage.Settings.EditorState = WindowState;
+            IsolatedStorage.Settings.EditorSize = Size;
+            IsolatedStorage.Settings.EditorLocation = Location;
+            base.OnFormClosing(e);
         }
 
         /// <summary>

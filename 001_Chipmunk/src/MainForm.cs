@@ -30,6 +30,10 @@ namespace Chipmunk
             notifyIcon.Text = Application.ProductName;
             Text = FileIO.Text;
             ApplyLedThemes();
+            // size, state and place as the settings keep them
+            Size = IsolatedStorage.Settings.FormSize;
+            WindowState = IsolatedStorage.Settings.FormState;
+            Location = IsolatedStorage.Settings.Location;
 
             commandTreeView.DataSource = StateService.CommandTreeProvider;
             commandTreeView.CommandTreeContextMenu = new CommandTreeContextMenu(commandTreeView);
@@ -102,6 +106,10 @@ namespace Chipmunk
                 LoggingService.AddLogEntry("Exit", e.ToString(), LogEntryType.Error);
             }
             LoggingService.Stop();
+            // the window's size, state and place are saved with the settings
+            IsolatedStorage.Settings.FormState = WindowState;
+            IsolatedStorage.Settings.FormSize = Size;
+            IsolatedStorage.Settings.Location = Location;
             IsolatedStorage.SaveSettings();
             notifyIcon.Visible = false;
             Application.Exit();
@@ -274,6 +282,10 @@ namespace Chipmunk
             }
             LearnDialog learnDialog = PluginHost.GetInstance().GetPluginLearnDialog(deviceID);
             if (treeEvent != null && (learnDialog == LearnDialog.NoGui || learnDialog == LearnDialog.MiniDialog))
+            {
+                return;
+            }
+            if (command != null && !PluginHost.GetInstance().GetPluginUsesCommandDialog(deviceID))
             {
                 return;
             }

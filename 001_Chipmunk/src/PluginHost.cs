@@ -505,6 +505,23 @@ namespace Chipmunk
             // An unknown ID falls back to LearnDialog.Default.
             return LearnDialog.Default;
         }
+        /// <summary>
+        /// Tests if the Plug-in has a Command Dialog based on it's DeviceID
+        /// </summary>
+        /// <param name="deviceID"></param>
+        internal bool GetPluginUsesCommandDialog(int deviceID)
+        {
+            // Get the Plug-ins
+            foreach (LoadedPlugin loadedPlugin in PluginManager.LoadedPlugins)
+            {
+                IPlugin plugin = loadedPlugin.Plugin as IPlugin;
+                if (plugin.DeviceID == deviceID)
+                {
+                    return plugin.UsesCommandDialog;
+                }
+            }
+            return false;
+        }
 
 
         /// <summary>
