@@ -19,7 +19,7 @@ namespace Chipmunk
             this.scriptingHost = scriptingHost;
             Text = "Lua Script Editor";
             Icon = Resources.AppIcon;
-            StartPosition = FormStartPosition.Manual;
+            StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(600, 400);
 
             editor.SetText(true, script);
@@ -47,13 +47,17 @@ namespace Chipmunk
         }
 
         /// <summary>
-        /// Takes the editor's size, state and place from the settings.
+        /// Takes the editor's size, state and place from the settings; an editor never placed is
+        /// centred on its parent.
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
             Size = IsolatedStorage.Settings.EditorSize;
             WindowState = IsolatedStorage.Settings.EditorState;
-            Location = IsolatedStorage.Settings.EditorLocation;
+            if (IsolatedStorage.Settings.EditorLocation != Point.Empty)
+            {
+                Location = IsolatedStorage.Settings.EditorLocation;
+            }
             base.OnLoad(e);
         }
 

@@ -30,10 +30,14 @@ namespace Chipmunk
             notifyIcon.Text = Application.ProductName;
             Text = FileIO.Text;
             ApplyLedThemes();
-            // size, state and place as the settings keep them
+            // size, state and place as the settings keep them; a window never placed is centred
             Size = IsolatedStorage.Settings.FormSize;
             WindowState = IsolatedStorage.Settings.FormState;
-            Location = IsolatedStorage.Settings.Location;
+            if (IsolatedStorage.Settings.Location != Point.Empty)
+            {
+                StartPosition = FormStartPosition.Manual;
+                Location = IsolatedStorage.Settings.Location;
+            }
 
             commandTreeView.DataSource = StateService.CommandTreeProvider;
             commandTreeView.CommandTreeContextMenu = new CommandTreeContextMenu(commandTreeView);
