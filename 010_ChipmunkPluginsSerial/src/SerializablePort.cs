@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using System.IO.Ports;
 using System.Xml.Serialization;
 using System.Drawing.Design;
@@ -257,6 +258,18 @@ namespace Chipmunk.Plugins.Serial
         }
 
         /// <summary>
+        /// Calls the DataReceived handler every 50 ms until the polled port is closed or replaced.
+        /// </summary>
+        void PollDataReceived(object polled)
+        {
+            while (polled == port && ((SerialPort)polled).IsOpen)
+            {
+                OnDataReceived(polled, null);
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
         /// Opens the native port
         /// </summary>
         internal void Open()
@@ -268,6 +281,14 @@ namespace Chipmunk.Plugins.Serial
                 // effect on the next open.
                 Initialize();
                 SerialPort.Open();
+                // Mono's SerialPort never raises DataReceived: there a poll hands the waiting
+                // bytes to the same handler while this port stays open.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    Thread poll = new Thread(new ParameterizedThreadStart(PollDataReceived));
+                    poll.IsBackground = true;
+                    poll.Start(SerialPort);
+                }
                 Settings.Connected = true;
                 Program.SendLogEntry(string.Format("{0} opened normally.", Settings.PortName), string.Format("{0} Opened", Settings.PortName), Chipmunk.Common.LogEntryType.Information);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Reflection;
 using System.Threading;
 using Chipmunk.Plugins;
 using Chipmunk.Plugins.Interfaces;
@@ -68,15 +67,10 @@ namespace Chipmunk.Tests.PluginsIO
 						read += fromPort.Read(written, read, written.Length - read);
 					Assert.Equal("PWR ON\r\n", System.Text.Encoding.ASCII.GetString(written));
 
-					// Mono's SerialPort never raises DataReceived; its handler is called here as the
-					// event would call it, once the device's reply is waiting.
+					// the device's reply reaches the plugin as it arrives
 					byte[] reply = System.Text.Encoding.ASCII.GetBytes("OK\n");
 					toPort.Write(reply, 0, reply.Length);
 					toPort.Flush();
-					Thread.Sleep(100);
-					SerializablePortCollection live = (SerializablePortCollection)typeof(Program).GetField("ports", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-					SerializablePort port = live[portName];
-					typeof(SerializablePort).GetMethod("OnDataReceived", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(port, new object[] { null, null });
 
 					IPayload any = host.WaitForEvent("Projector");
 					Assert.NotNull(any);
