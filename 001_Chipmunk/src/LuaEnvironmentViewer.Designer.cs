@@ -60,7 +60,8 @@ namespace Chipmunk
 
         private void LuaVariableViewer_Load(object sender, System.EventArgs e)
         {
-            BeginGetEnvironment();
+            // Started once the form is made: under Mono, Load runs while its handle is made, and InvokeRequired is false until then.
+            BeginInvoke(new System.Windows.Forms.MethodInvoker(BeginGetEnvironment));
         }
 
         private void buttonRefresh_Click(object sender, System.EventArgs e)
