@@ -169,7 +169,7 @@ namespace Chipmunk.Data
                     // Parent is linked here, before recursion, so a child's Parent is set by the
                     // time its own children are processed.
                     recursiveComponent.Parent = component;
-                    PopulateEditableTree(recursiveComponent, node.Nodes);
+                    PopulateEditableTree(recursiveComponent, node != null ? node.Nodes : nodes);
                 }
             }
 
