@@ -269,9 +269,9 @@ namespace Chipmunk
 
         private bool IsValidLongitude(string input, out double result)
         {
-            // NumberStyles.Any with invariant info reads a comma as a group separator, so "1,5"
-            // parses as 15. Parentheses and a currency symbol are also accepted.
-            if (double.TryParse(input, System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out result))
+            // Group separators are not allowed, so a comma makes the parse fail instead of being
+            // skipped. Parentheses and a currency symbol are also accepted.
+            if (double.TryParse(input, System.Globalization.NumberStyles.Any & ~System.Globalization.NumberStyles.AllowThousands, System.Globalization.NumberFormatInfo.InvariantInfo, out result))
             {
                 if (result >= -180 && result <= 180)
                 {
@@ -288,7 +288,7 @@ namespace Chipmunk
 
         private bool IsValidLatitude(string input, out double result)
         {
-            if (double.TryParse(input, System.Globalization.NumberStyles.Any, System.Globalization.NumberFormatInfo.InvariantInfo, out result))
+            if (double.TryParse(input, System.Globalization.NumberStyles.Any & ~System.Globalization.NumberStyles.AllowThousands, System.Globalization.NumberFormatInfo.InvariantInfo, out result))
             {
                 if (result >= -90 && result <= 90)
                 {
