@@ -351,6 +351,11 @@ namespace Chipmunk
             }
             catch (Exception ex)
             {
+                WebException webEx = ex as WebException;
+                if (webEx != null && webEx.Response != null)
+                {
+                    webEx.Response.Close();
+                }
                 if (!Cancelled)
                 {
                     Reset();
@@ -535,6 +540,11 @@ namespace Chipmunk
             {
                 fs.Close();
                 fs = null;
+            }
+            if (response != null)
+            {
+                response.Close();
+                response = null;
             }
             currentVal = 0;
             totalVal = 0;
