@@ -67,6 +67,7 @@ namespace Chipmunk
 		private static EventService eventService = null;
 		private static List<TimerState> timers = new List<TimerState>();
 		private static readonly object syncRoot = new object();
+		private static readonly object statusLock = new object();
 
 		/// <summary>
 		/// Provides references to external services.
@@ -313,6 +314,7 @@ namespace Chipmunk
 				}
 
 				// reset macro status
+				lock (statusLock)
                 if (e != null)
                 {
                     // anti-repeat
@@ -617,14 +619,15 @@ namespace Chipmunk
 		}
 
 		/// <summary>
-		/// This runs on a thread-pool thread, outside syncRoot, while a run may still be changing
-		/// the same event's Status.
+		/// This runs on a thread-pool thread, outside syncRoot. statusLock keeps its check and
+		/// change of the event's Status apart from a run's status reset.
 		/// </summary>
 		private static void EndAntiRepeat(object state)
 		{
 			TimerState t = (TimerState)state;
 
 			// anti-repeat waiting period has elapsed after the macro has completed; reset
+			lock (statusLock)
 			if (t.Event.Status == Status.OkToReset)
 			{
 				t.Event.Status = Status.Idle;
