@@ -105,7 +105,7 @@ namespace Chipmunk
             header.guid = new System.Guid("00000000-0000-0000-0000-000000000000");
             this.service.QuaroTraHeadersValue = header;
             // set the web proxy
-            WebProxy webProxy = new WebProxy();
+            IWebProxy webProxy = WebRequest.GetSystemWebProxy();
             webProxy.Credentials = CredentialCache.DefaultCredentials;
             this.service.Proxy = webProxy;
 

@@ -338,9 +338,9 @@ namespace Chipmunk
 			headers.guid = new Guid("00000000-0000-0000-0000-000000000000");
 			this.service.QuaroTraHeadersValue = headers;
 
-			WebProxy wp = new WebProxy();
+			IWebProxy wp = WebRequest.GetSystemWebProxy();
 			wp.Credentials = CredentialCache.DefaultCredentials;
-			this.service.Proxy = (IWebProxy)wp;
+			this.service.Proxy = wp;
 
 			this.service.GetPluginList2Async();
 		}
