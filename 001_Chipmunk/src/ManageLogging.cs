@@ -20,8 +20,8 @@ namespace Chipmunk
       private string originalLogPath;
       private FileSystemWatcher fsw;
       /// <summary>
-      /// Filled by ReadXmlLog on a worker thread and read by RetrieveVirtualItem. VirtualListSize
-      /// must never exceed its Count.
+      /// Built by ReadXmlLog on a worker thread, swapped in on the UI thread and read by
+      /// RetrieveVirtualItem. VirtualListSize must never exceed its Count.
       /// </summary>
       private List<ListViewItem> listViewItemCollection = new List<ListViewItem>();
 
@@ -358,8 +358,8 @@ namespace Chipmunk
 
       private void LoadLog(string logFile)
       {
-         // The list size drops to zero before ReadXmlLog clears and refills the collection on
-         // another thread, so RetrieveVirtualItem is never asked for an index that is not there.
+         // The list size drops to zero before ReadXmlLog builds a new collection on another
+         // thread, so RetrieveVirtualItem is never asked for an index that is not there.
          listView1.VirtualListSize = 0;
          labelCount.ForeColor = Color.Red;
          labelCount.Text = "Loading. Please wait...";
@@ -373,7 +373,7 @@ namespace Chipmunk
       /// <param name="logFile"></param>
       private void ReadXmlLog(string logFile)
       {
-         listViewItemCollection.Clear();
+         List<ListViewItem> items = new List<ListViewItem>();
          // FileShare.Write lets the logger keep appending to the file while it is read.
          using (FileStream fs = new FileStream(logFile, FileMode.Open, FileAccess.Read, FileShare.Write))
          {
@@ -404,12 +404,18 @@ namespace Chipmunk
                                                     // five images: an Event entry shows the Information one
                                                     eventType == LogEntryType.Event ? (int)LogEntryType.Information : (int)eventType);
                item.Tag = lineNumber;
-               listViewItemCollection.Add(item);
+               items.Add(item);
             }
             xmlTextReader.Close();
          }
          // Reversed so the last entry written to the file shows first.
-         listViewItemCollection.Reverse();
+         items.Reverse();
+         // Swapped in on the UI thread so the list and its size always change together.
+         Invoke(new MethodInvoker(delegate
+         {
+            listViewItemCollection = items;
+            listView1.VirtualListSize = items.Count;
+         }));
       }
 
       /// <summary>
