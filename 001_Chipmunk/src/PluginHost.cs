@@ -858,7 +858,7 @@ namespace Chipmunk
                         if (StateService.MainWindow.InvokeRequired)
                         {
                             LaunchCommandDialogHandler dlgt = new LaunchCommandDialogHandler(plugin.LaunchCommandDialog);
-                            return dlgt(payload);
+                            return (IPayload)StateService.MainWindow.Invoke(dlgt, new object[]{payload});
                         }
                         // Failures are reported to the global error handler and the caller
                         // receives null.
