@@ -38,6 +38,7 @@ namespace Chipmunk {
 			hashtable.Clear();
 			enumerator = null;
 			position = -1;
+			position = -1;
 		}
 		public int Count {
 			get { return hashtable.Count; }
