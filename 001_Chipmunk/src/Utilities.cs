@@ -128,9 +128,17 @@ namespace Chipmunk
 				{
 					// invoke the callback method
 					object[] callbackArgs = dynamicAsyncState.Args;
-					// An exception thrown here is not inside the try below, so it escapes on the
-					// worker thread and the pending EndInvoke is skipped.
-					callbackMethod.DynamicInvoke(callbackArgs);
+					// An exception thrown here goes to the global handler, and the pending
+					// EndInvoke below still runs.
+					try
+					{
+						callbackMethod.DynamicInvoke(callbackArgs);
+					}
+					catch (Exception callbackException)
+					{
+						GlobalErrorHandler.OnChipmunkException(null,
+							new ExceptionEventArgs(callbackException));
+					}
 				}
 
 				// extract the error message if one was specified
