@@ -7,6 +7,7 @@ using chipmunk::Chipmunk.CommandTree;
 using chipmunk::Chipmunk.Common;
 using chipmunk::Chipmunk.Interfaces;
 using chipmunk::Chipmunk.Properties;
+using chipmunk::Chipmunk.Windows.Forms;
 using Xunit;
 
 namespace Chipmunk.Tests.Core
@@ -105,6 +106,33 @@ namespace Chipmunk.Tests.Core
 			ChipmunkProgram.SendEvent(EventType.OnChipmunkDawn);
 			ChipmunkProgram.WaitUntil(() => counter.ToggleCurrent == 2);
 			Assert.Same(original, original.GetEvent().GetPayload().Parent.Parent);
+		}
+
+		[Fact]
+		public void FolderCutAndPastedOntoItselfStaysWhereItWas()
+		{
+			IDataProvider provider = StateService.CommandTreeProvider;
+			Root root = new Root();
+			ICommandTreeComponent outer = provider.GetCommandTreeItem(MenuItemType.Folder);
+			outer.Add(provider.GetCommandTreeItem(MenuItemType.Folder));
+			root.Add(outer);
+			provider.CommandTree = root;
+			using (CommandTreeView view = new CommandTreeView())
+			{
+				view.DataSource = provider;
+				view.Fill();
+				System.Windows.Forms.TreeNode outerNode = view.Nodes[0].Nodes[0];
+				view.SelectedNode = outerNode;
+				view.Cut(null, EventArgs.Empty);
+				// a node pasted into itself made a loop that the tree walked without end
+				System.Threading.Thread paste = new System.Threading.Thread(() => view.Paste(null, EventArgs.Empty));
+				paste.IsBackground = true;
+				paste.Start();
+				Assert.True(paste.Join(5000), "Paste did not end");
+
+				Assert.Same(outerNode, view.Nodes[0].Nodes[0]);
+				Assert.Same(outer, root.CommandTreeComponents[0]);
+			}
 		}
 	}
 }

@@ -250,10 +250,7 @@ namespace Chipmunk.Windows.Forms
 		}
         internal void Copy( object sender, EventArgs e ) 
 		{	
-			if ( SelectedNode.Parent != null )
-			{
-				this.DeleteOnCopy = false;
-			}
+			this.DeleteOnCopy = false;
 			// Copy stores a clone, so pasting adds an independent node and leaves the original
 			// where it is.
 			this.tempCopyNode = ((CommandTreeNode)this.SelectedNode).Clone();
@@ -265,6 +262,12 @@ namespace Chipmunk.Windows.Forms
 			if( this.tempCopyNode != null && this.SelectedNode != null )
 			{
 				CommandTreeNode targetNode = ( CommandTreeNode ) this.SelectedNode;
+				// A node cannot be pasted onto itself or into its own subtree.
+				for( TreeNode node = targetNode; node != null; node = node.Parent )
+				{
+					if( node == this.tempCopyNode )
+						return;
+				}
 				if( targetNode.IsValidTargetOf( this.tempCopyNode ) )
 				{
 					if( this.DeleteOnCopy == true )
