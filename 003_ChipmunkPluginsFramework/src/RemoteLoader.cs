@@ -154,8 +154,8 @@ namespace Chipmunk.Plugins.Framework
             foreach (Type type in assembly.GetExportedTypes())
             {
                 // Only classes are taken; interfaces that extend the plugin interface are skipped.
-                // Abstract classes still match.
-                if (type.IsClass && pluginInterfaceType.IsAssignableFrom(type))
+                // Abstract classes are skipped as well.
+                if (type.IsClass && !type.IsAbstract && pluginInterfaceType.IsAssignableFrom(type))
                 {
                     // Instances are created by type name from the file path and not from the
                     // loaded Type, and the stored domain decides where they live.
