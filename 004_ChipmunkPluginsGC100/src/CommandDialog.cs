@@ -377,6 +377,7 @@ namespace Chipmunk.Plugins.GC100
 			{
 				// With a non-empty collection, binding the DataSource selects the first box, so
 				// SelectedItem is not null here.
+				PopulateFromPayload();
 				if (((GC100)this.comboBoxGC100.SelectedItem).SerialConnectors.Count > 0)
 				{
 					this.groupBoxSerial.Enabled = true;
@@ -389,7 +390,6 @@ namespace Chipmunk.Plugins.GC100
 				{
 					this.groupBoxIR.Enabled = true;
 				}
-				PopulateFromPayload();
 				// Learning needs a selected box, so the link is enabled only when one exists.
 				this.linkLabel2.Enabled = true;
 			}
@@ -412,7 +412,8 @@ namespace Chipmunk.Plugins.GC100
 			bool state = (e.NewValue == CheckState.Checked);
 			// ItemCheck fires before the checked state changes, so the new state comes from
 			// e.NewValue and not from the list.
-			string cmd = ((RelayConnector)this.checkedListBoxRelay.SelectedItem).GetSetStateComand(state);
+			this.checkedListBoxRelay.SelectedIndex = e.Index;
+			string cmd = ((RelayConnector)this.checkedListBoxRelay.Items[e.Index]).GetSetStateComand(state);
 			GenerateRelaySummary(state);
 			GeneratePayload(ModuleType.Relay, cmd);
 		}
