@@ -397,6 +397,8 @@ namespace Chipmunk.Plugins.GC100
     private void comboBoxGC100_SelectedIndexChanged(object sender, EventArgs e)
     {
       this.BindControls();
+      this.groupBoxSerial.Enabled = this.comboBoxSerial.Items.Count > 0;
+      this.groupBoxInput.Enabled = this.comboBoxInput.Items.Count > 0;
       // Cleared after rebinding because BindControls sets SelectedIndex on the input and general
       // lists. Those changes fire their handlers, which write a summary for the new device's
       // defaults.
@@ -653,6 +655,7 @@ namespace Chipmunk.Plugins.GC100
                       return;
 
                     this.comboBoxGC100.SelectedItem = gc100SerialAny;
+                    this.BindControls();
                     serialConnector = ((GC100)this.comboBoxGC100.SelectedItem).SerialConnectors[address];
                     this.comboBoxSerial.SelectedItem = serialConnector;
 
@@ -668,6 +671,7 @@ namespace Chipmunk.Plugins.GC100
                       return;
 
                     this.comboBoxGC100.SelectedItem = gc100;
+                    this.BindControls();
 
                     addressVariable = this.payload.Variables["Address"];
                     if (addressVariable == null)
@@ -697,6 +701,7 @@ namespace Chipmunk.Plugins.GC100
                     return;
 
                   this.comboBoxGC100.SelectedItem = gc100Input;
+                  this.BindControls();
                   commaValues = state.Split(new char[] { ',' });
                   // Exactly three comma fields are expected: "statechange", the address and the
                   // state.
@@ -731,6 +736,7 @@ namespace Chipmunk.Plugins.GC100
                     return;
 
                   this.comboBoxGC100.SelectedItem = gc100General;
+                  this.BindControls();
                   // FindStringExact returns -1 for an unknown name, and setting SelectedIndex to
                   // -1 leaves the list with no selection.
                   index = comboBoxGeneral.FindStringExact(eventTypeString);
