@@ -608,12 +608,13 @@ namespace Chipmunk.Plugins.GC100
 				this.checkBoxEnableScripting.Checked = c.EnableScripting;
 				this.checkBoxBinToHex.Checked = c.BinToHex;
 
+				bool binary = c.Binary;
 				this.radioButtonBreakOnChar.Checked = c.BreakLineOnChar;
 				this.radioButtonBreakAfter.Checked = !c.BreakLineOnChar;
 				// Set last, so when Binary is true the group's auto-uncheck clears the break
 				// options. Their handlers write only on Checked, so BreakLineOnChar keeps its
 				// stored value.
-				this.radioButtonUnbuffered.Checked = c.Binary;
+				this.radioButtonUnbuffered.Checked = binary;
 				this.textBoxRxTerminators.Text = Utility.ConvertBytesToHexString(c.ReceiveTerminators);
 				this.numericUpDownCharLength.Value = c.LineSize;
 				this.textBoxTxTerminators.Text = Utility.ConvertBytesToHexString(c.TransmitTerminators);
