@@ -573,9 +573,10 @@ namespace Chipmunk.Plugins.GC100
                     tabControlGC100Collection.SelectedIndex = tabControlGC100Collection.TabPages.IndexOf(tabPage);
                     buttonSearch.Text = "Register";
                     // Removes the newly connected address from the drop-down, as Load does.
-                    // FindString matches by prefix, ignores case and returns the first hit.
-                    int index = comboBoxIP.FindString(comboBoxIP.Text);
-                    comboBoxIP.Items.RemoveAt(index);
+                    // FindStringExact matches the whole text, ignores case and returns the first hit.
+                    int index = comboBoxIP.FindStringExact(comboBoxIP.Text);
+                    if (index >= 0)
+                        comboBoxIP.Items.RemoveAt(index);
                 }
             }
         }
