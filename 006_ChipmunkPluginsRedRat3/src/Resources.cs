@@ -38,7 +38,8 @@ namespace Chipmunk.Plugins.RedRat3
 			try
 			{
 				s = assembly.GetManifestResourceStream(nameSpace + "." + fileName);
-				return new Bitmap(s);
+				using (Bitmap b = new Bitmap(s))
+					return new Bitmap(b);
 			}
 			catch
 			{
