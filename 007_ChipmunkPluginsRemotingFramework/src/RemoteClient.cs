@@ -251,8 +251,15 @@ namespace Chipmunk.Plugins.Remoting.Framework
 				{
 					// get client messages
 					messageLen  = socketReceive.ReceiveFrom(messageDataBuffer, ref ipEPSender);
-					opCode      = msgMgr.VerifyMessageBuffer(messageDataBuffer, messageLen, ref sequence, ref receiveCount);
-					ReceiveDispatchMessage(opCode, ((IPEndPoint)ipEPSender), messageDataBuffer, messageLen, sequence);
+					try
+					{
+						opCode      = msgMgr.VerifyMessageBuffer(messageDataBuffer, messageLen, ref sequence, ref receiveCount);
+						ReceiveDispatchMessage(opCode, ((IPEndPoint)ipEPSender), messageDataBuffer, messageLen, sequence);
+					}
+					catch (Exception dispatchEx)
+					{
+						Log.LogException(dispatchEx);
+					}
 				}
 			}
 			catch (SocketException sockEx)
