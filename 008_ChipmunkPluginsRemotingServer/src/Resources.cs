@@ -45,7 +45,8 @@ namespace Chipmunk.Plugins.Remoting.Server
 				// Resolves against the assembly that called this method; a missing resource or bad
 				// data returns null, as in GetIcon.
 				stream = Assembly.GetCallingAssembly().GetManifestResourceStream(resourceName);
-				return new Bitmap(stream);
+				using (Bitmap source = new Bitmap(stream))
+					return new Bitmap(source);
 			}
 			catch
 			{
