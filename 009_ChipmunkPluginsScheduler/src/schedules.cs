@@ -111,9 +111,9 @@ namespace Chipmunk.Plugins.Scheduler
 
 					if (this.startTime.CompareTo(DateTime.Now) >= 0)
 					{
-						// Interval must be positive, or neither loop ends. This branch stops at or
-						// before now.
-						while (this.startTime.CompareTo(DateTime.Now) > 0)
+						// Interval must be positive, or neither loop ends. This branch stops at the
+						// earliest step at or after now.
+						while (this.startTime.AddSeconds(-Interval).CompareTo(DateTime.Now) >= 0)
 						{
 							this.startTime = this.startTime.AddSeconds(-Interval);
 						}

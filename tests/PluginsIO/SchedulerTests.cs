@@ -44,7 +44,9 @@ namespace Chipmunk.Tests.PluginsIO
 				new IntervalSchedule("every", start, 30, TimeSpan.Zero, new TimeSpan(23, 59, 59)),
 				new DailySchedule("daily", start),
 				new WeeklySchedule("weekly", start),
-				new MonthlySchedule("monthly", start));
+				new MonthlySchedule("monthly", start),
+				// starts later today, on a grid of 7-minute steps that reaches back past now
+				new IntervalSchedule("later", start.AddHours(1), 420, TimeSpan.Zero, new TimeSpan(23, 59, 59)));
 			try
 			{
 				foreach (string name in new string[] { "once", "every", "daily", "weekly", "monthly" })
@@ -54,7 +56,8 @@ namespace Chipmunk.Tests.PluginsIO
 				}
 
 				ScheduleCollection schedules = Saved(plugin, settings);
-				Assert.Equal(4, schedules.Count);
+				Assert.Equal(5, schedules.Count);
+				Assert.Null(host.Events.Find(p => p.EventString == "later"));
 				Assert.Null(schedules["once"]);
 				Assert.Equal(start.AddDays(1), schedules["daily"].NextInvokeTime);
 				Assert.Equal(start.AddDays(7), schedules["weekly"].NextInvokeTime);
