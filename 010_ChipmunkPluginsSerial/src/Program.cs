@@ -190,9 +190,10 @@ namespace Chipmunk.Plugins.Serial
 								if(port.Settings.HexToBin && port.IsOpen)
 								{
 									//spaces will be ignored when converting from hex to binary
+									string hexString = payload.EventString;
 									if(port.Settings.TransmitTerminators != null)
-										payload.EventString += Utility.ConvertBytesToHexString(port.Settings.TransmitTerminators);
-									byte[] hex = Utility.GetBytesFromHexString(payload.EventString);
+										hexString += Utility.ConvertBytesToHexString(port.Settings.TransmitTerminators);
+									byte[] hex = Utility.GetBytesFromHexString(hexString);
 									port.SerialPort.Write(hex, 0, hex.Length);
 								}
 								else if(!port.Settings.HexToBin && port.IsOpen)
