@@ -173,8 +173,8 @@ namespace Chipmunk.Plugins.Serial
                         Buffer.Add(b);
                         // The whole buffer is decoded again for every byte, so a multi-byte
                         // character is counted only once all its bytes are present. With UTF8 and
-                        // LineLength 2, the bytes C3 A9 41 give 1 char, then 1, then 2.
-                        if (SerialPort.Encoding.GetCharCount(Buffer.ToArray()) == Settings.LineLength)
+                        // LineLength 2, the bytes C3 A9 41 give 0 chars, then 1, then 2.
+                        if (SerialPort.Encoding.GetDecoder().GetCharCount(Buffer.ToArray(), 0, Buffer.Count, false) == Settings.LineLength)
                         {
                             string s = SerialPort.Encoding.GetString(Buffer.ToArray());
                             SendEvent(s);
@@ -187,6 +187,11 @@ namespace Chipmunk.Plugins.Serial
             //ReceiveTerminators length 0 is valid but pointless
             else if (Settings.ReceiveTerminators.Length > 0)
             {
+                if (Buffer.Count >= SerialPort.ReadBufferSize)
+                {
+                    Buffer.Clear();
+                    found = 0;
+                }
                 if (Buffer.Count < SerialPort.ReadBufferSize)
                 {
                     Buffer.Add(b);

@@ -78,6 +78,13 @@ namespace Chipmunk.Tests.PluginsIO
 					IPayload exact = host.WaitForEvent("OK");
 					Assert.NotNull(exact);
 					Assert.Equal(portName, exact.Variables["Port"].Value);
+
+					// a run of noise as long as the read buffer, with no terminator, does not stop
+					// the lines after it
+					byte[] noise = System.Text.Encoding.ASCII.GetBytes(new string('x', saved.Settings.ReadBufferSize) + "DONE\n");
+					toPort.Write(noise, 0, noise.Length);
+					toPort.Flush();
+					Assert.NotNull(host.WaitForEvent("DONE"));
 				}
 			}
 			finally
