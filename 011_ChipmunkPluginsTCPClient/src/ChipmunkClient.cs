@@ -25,11 +25,11 @@ namespace Chipmunk.Plugins.TCPClient {
         private ManualResetEvent eventNotifier;
         private Encoding encoding;
         /// <summary>
-        /// These two fields are static, so they are shared by every ChipmunkClient instance rather
-        /// than held per connection. TransactSend sets them, and OnEndRead reads and clears them.
+        /// These two fields are held per connection, one pair for each ChipmunkClient instance.
+        /// TransactSend sets them, and OnEndRead reads and clears them.
         /// </summary>
-        private static string transactString = String.Empty;
-        private static bool transaction;
+        private string transactString = String.Empty;
+        private bool transaction;
         private ChipmunkClientEventHandler clientConnect;
         private ChipmunkClientEventHandler clientConnectFail;
         private ChipmunkClientEventHandler clientDisconnect;
@@ -106,11 +106,12 @@ namespace Chipmunk.Plugins.TCPClient {
                 this.receiveBufferSize = value;
                 if (client != null) {
                     // If the socket rejects the size, the value falls back to 8192. The local
-                    // buffer below is then sized to match whatever value was kept.
+                    // buffer is then sized to match whatever value was kept, by the read loop
+                    // while connected.
                     try { client.ReceiveBufferSize = this.receiveBufferSize; }
                     catch { this.receiveBufferSize = 8192; }
                 }
-                if (buffer.Length != this.receiveBufferSize) {
+                if (buffer.Length != this.receiveBufferSize && !this.Connected) {
                     // The lock is taken on the array being replaced, not on the new one.
                     lock (buffer) { buffer = new byte[this.receiveBufferSize]; }
                 }
@@ -197,6 +198,7 @@ namespace Chipmunk.Plugins.TCPClient {
                     return false;
                 }
                 if (this.client == null) { this.client = new TcpClient(); }
+                bool wasConnected = this.client.Connected;
                 if (!this.client.Connected) {
                     if (type == UriHostNameType.IPv4 || type == UriHostNameType.IPv6) {
                         // Literal addresses are parsed directly, so no DNS lookup is made.
@@ -209,8 +211,10 @@ namespace Chipmunk.Plugins.TCPClient {
                         this.client.Connect(ipAddress, port);
                     }
                 }
-                NetworkStream stream = client.GetStream();
-                stream.BeginRead(buffer, 0, buffer.Length, OnEndRead, stream);
+                if (!wasConnected) {
+                    NetworkStream stream = client.GetStream();
+                    stream.BeginRead(buffer, 0, buffer.Length, OnEndRead, stream);
+                }
                 // An exception thrown by a ClientConnect handler falls into the catch below. It is
                 // reported as a connect failure and Connect returns false.
                 if (this.clientConnect != null) {
@@ -284,6 +288,8 @@ namespace Chipmunk.Plugins.TCPClient {
                     // The stream is closed before the client that owns it.
                     stream.Close();
                     this.client.Close();
+                    this.ipAddress = String.Empty;
+                    this.port = 0;
                     // A closed TcpClient cannot connect again, so Connect makes a new one.
                     this.client = null;
                     if (this.clientDisconnect != null) {
@@ -425,12 +431,13 @@ namespace Chipmunk.Plugins.TCPClient {
                 if (transaction) {
                     if (encoding == Chipmunk.Plugins.TCPClient.Encoding.Binary) { transactString = Utility.ConvertBytesToHexString(buffer, 0, bytesRead); }
                     else { transactString = Utility.GetEncoding(encoding).GetString(buffer, 0, bytesRead); }
-                    this.eventNotifier.Set();
                     transaction = false;
+                    this.eventNotifier.Set();
                 }
 
                 // The next read is started only after the handlers and the transaction copy have
                 // finished with the buffer. This keeps one read outstanding at a time.
+                if (buffer.Length != this.receiveBufferSize) { buffer = new byte[this.receiveBufferSize]; }
                 try { stream.BeginRead(buffer, 0, buffer.Length, OnEndRead, stream); }
                 catch { this.Disconnect(); }
             }

@@ -38,9 +38,14 @@ namespace Chipmunk.Tests.PluginsIO
 					Assert.NotNull(host.WaitForEvent("OnTCPClientDisconnect"));
 				}
 
-				Assert.True(client.Connect("127.0.0.1", port));
-				using (TcpClient peer = listener.AcceptTcpClient())
+				// again, to another server
+				TcpListener other = new TcpListener(IPAddress.Loopback, 0);
+				other.Start();
+				int otherPort = ((IPEndPoint)other.LocalEndpoint).Port;
+				Assert.True(client.Connect("127.0.0.1", otherPort));
+				using (TcpClient peer = other.AcceptTcpClient())
 				{
+					Assert.Equal(otherPort, client.Port);
 					peer.ReceiveTimeout = 5000;
 					Assert.Equal(2, host.Events.FindAll(p => p.EventString == "OnTCPClientConnect").Count);
 					client.Send("again");
@@ -50,6 +55,7 @@ namespace Chipmunk.Tests.PluginsIO
 						read += peer.GetStream().Read(buffer, read, 5 - read);
 					Assert.Equal("again", System.Text.Encoding.ASCII.GetString(buffer));
 				}
+				other.Stop();
 			}
 			listener.Stop();
 
