@@ -48,7 +48,8 @@ namespace Chipmunk.Plugins.USBUIRT
             {
                 imageStream = Assembly.GetCallingAssembly().GetManifestResourceStream(stream);
                 // The stream is closed in the finally block once the bitmap is returned.
-                return new Bitmap(imageStream);
+                using (Bitmap streamBitmap = new Bitmap(imageStream))
+                    return new Bitmap(streamBitmap);
             }
             catch
             {
