@@ -654,10 +654,10 @@ namespace NorsaVio
 		public void CancelAsync()
 		{
 			// A second cancel request is ignored while one is pending. When SupportsCancellation
-			// is false the request is dropped silently.
+			// is false or no asynchronous connect is running, the request is dropped silently.
 			if (!this.CancellationPending)
 			{
-				if (this.SupportsCancellation)
+				if (this.SupportsCancellation && this.IsBusy)
 				{
 					this.CancellationPending = true;
 					if (client != null)
@@ -1077,11 +1077,14 @@ namespace NorsaVio
 				}
 			}
 			Connected = false;
-			// Collections are cleared rather than set to null, so the lazy getters will not
-			// rebuild them from newly found modules after a reconnect.
+			// Collections are cleared and then set to null, so the lazy getters rebuild them
+			// from newly found modules after a reconnect.
 			IRConnectors.Clear();
 			RelayConnectors.Clear();
 			SerialConnectors.Clear();
+			irConnectors = null;
+			relayConnectors = null;
+			serialConnectors = null;
 			// Modules is cleared last because the loop above and the connector getters enumerate
 			// it.
 			Modules.Clear();
