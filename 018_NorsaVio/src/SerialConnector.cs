@@ -659,8 +659,8 @@ namespace NorsaVio
 					{
 						rxBuffer.Add( b );
 						// Counts decoded characters rather than bytes, so a multi-byte character
-						// counts as one toward LineSize.
-						if( Utility.GetEncoding(this.Encoding).GetCharCount(rxBuffer.ToArray()) == this.LineSize)
+						// counts as one toward LineSize once all its bytes are in.
+						if( Utility.GetEncoding(this.Encoding).GetDecoder().GetCharCount(rxBuffer.ToArray(), 0, rxBuffer.Count, false) == this.LineSize)
 						{
 							this.SendEvents(rxBuffer.ToArray(), ipAddress);
 						}									
@@ -668,8 +668,12 @@ namespace NorsaVio
 				}
 			}
 				// Break on receive terminator
-			else if( this.ReceiveTerminators.GetLength(0) > 0 && this.rxBuffer.Count < this.ReadBufferSize )
+			else if( this.ReceiveTerminators.GetLength(0) > 0 )
 			{
+				if( this.rxBuffer.Count >= this.ReadBufferSize )
+				{
+					this.DiscardReadBuffer();
+				}
 				this.rxBuffer.Add( b );
 				// Compares against the next expected terminator byte; Min keeps the index in
 				// range.
