@@ -11,7 +11,7 @@ if [ ! -f build/Chipmunk.exe ] || [ -n "$(find . -path ./build -prune -o -path '
 fi
 
 # Application.UserAppDataPath under Mono: <ApplicationData>/<company>/<product>/<version>, from
-# 001_Chipmunk/src/Properties/AssemblyInfo.cs.
+# Chipmunk/src/Properties/AssemblyInfo.cs.
 user_data="${XDG_CONFIG_HOME:-$HOME/.config}/QuaroTra/QuaroTra Controller/2.0.0.0"
 # build/Plugins holds IChipmunkPlugins, IAppDomainPlugins and Lua (the Chipmunk Lua module).
 mkdir -p "$user_data/Plugins"
