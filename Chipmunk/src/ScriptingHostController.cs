@@ -134,8 +134,8 @@ namespace Chipmunk
 			
 			public void SunriseSunset(out string sunriseTime, out string sunsetTime, out bool daytime)
 			{
-				DawnDusk sms = DawnDusk.GetInstance();
-				sms.SunriseSunset(DateTime.Today, out sunriseTime, out sunsetTime, out daytime);
+				DawnDusk dawnDusk = DawnDusk.GetInstance();
+				dawnDusk.SunriseSunset(DateTime.Today, out sunriseTime, out sunsetTime, out daytime);
 			}
 			
 			/// <summary>
@@ -150,11 +150,11 @@ namespace Chipmunk
 			
 			public string SunriseSunset(DateTime date, out string sunsetTime)
 			{
-				DawnDusk sms = DawnDusk.GetInstance();
+				DawnDusk dawnDusk = DawnDusk.GetInstance();
 				bool daytime = false;
 				string sunrise = string.Empty;
 				
-				sms.SunriseSunset(date, out sunrise, out sunsetTime, out daytime);
+				dawnDusk.SunriseSunset(date, out sunrise, out sunsetTime, out daytime);
 				return sunrise;
 			}
 			
