@@ -385,9 +385,9 @@ namespace Chipmunk.Plugins.Remoting.Framework
                 {
                     // Parts that are not numbers throw out of this method. Values outside 0 to 255
                     // make FromArgb fail, which is recorded and gives black.
-                    r = (int)int.Parse(colorArray[0]);
-                    g = (int)int.Parse(colorArray[1]);
-                    b = (int)int.Parse(colorArray[2]);
+                    r = int.Parse(colorArray[0]);
+                    g = int.Parse(colorArray[1]);
+                    b = int.Parse(colorArray[2]);
                     try
                     {
                         clr = Color.FromArgb(r, g, b);

@@ -389,7 +389,7 @@ namespace NorsaVio
 			freqstr = freqTmp.ToString("X04");
 			// Counts pairs after the two header fields; they form the once sequence and the
 			// repeat count is 0000.
-			len = (int)(array.Length-2)/2;
+			len = (array.Length-2)/2;
 			lenstr = len.ToString("X04");
 			out_str=out_str+freqstr+" "+lenstr+" 0000";
 			for (kk=2;kk<array.Length;kk++) {
@@ -399,8 +399,8 @@ namespace NorsaVio
 				{
 					throw new GC100Exception ("Error parsing input string");
 				}
-				val=int.Parse((array[kk]));
-				valstr = ((int)val).ToString("X04");
+				val=int.Parse(array[kk]);
+				valstr = val.ToString("X04");
 				out_str=out_str+" "+valstr;
 			}
 			return out_str;

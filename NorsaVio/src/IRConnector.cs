@@ -348,7 +348,7 @@ namespace NorsaVio
 			if (array[3].Equals("")) {
 				throw new GC100Exception("Error parsing input string");
 			}
-			freqTmp=int.Parse(array[3].ToString());
+			freqTmp=int.Parse(array[3]);
 			if (freqTmp==0) {
 				throw new GC100Exception("Error parsing input string");
 			}
@@ -359,7 +359,7 @@ namespace NorsaVio
 			freqstr = freq.ToString("X04");
 			// Pair count is the number of fields after the header divided by two; an odd leftover
 			// field is dropped from the count but still written out.
-			val = (int)(array.Length-6)/2;
+			val = (array.Length-6)/2;
 			valstr = val.ToString("X04");
 			out_str=out_str+freqstr+" "+lenstr+" "+valstr;
 			for (kk=6;kk<array.Length;kk++) {
@@ -369,7 +369,7 @@ namespace NorsaVio
 				}
 				// int.Parse throws FormatException for non-numeric fields; values above FFFF need
 				// more than four hex digits.
-				val = int.Parse(array[kk].ToString());
+				val = int.Parse(array[kk]);
 				valstr = val.ToString("X04");
 				out_str=out_str+" "+valstr;
 			}

@@ -22,7 +22,7 @@ namespace Chipmunk.Windows.Forms
         private int _charHt;
         private int _charWt;
         private int _columns;
-        private BorderStyle _borderStyle = BorderStyle.Flat;
+        private BorderStyle _borderStyle = defaultBorderStyle;
         private Color _darkColor;
         private LedRenderingArgs _ledRenderingArgs;
         private LedDisplayMode _mode;
@@ -68,7 +68,7 @@ namespace Chipmunk.Windows.Forms
             _darkColor = _defaultDarkColor;
             _mode = LedLabel.FindDisplayMode(defaultModeName);
             _nullChar = '\0';
-            _rows = 1;
+            _rows = defaultRows;
             _resizeMode = LedResizeMode.RetainSegmentSize;
             _timer = new Timer();
             _timer.Tick += new EventHandler(TimerTick);
@@ -155,7 +155,7 @@ namespace Chipmunk.Windows.Forms
 
         [Description("Determines the style of the border surrounding the LedLabel.")]
         [Category("Appearance")]
-        [DefaultValue(BorderStyle.Flat)]
+        [DefaultValue(defaultBorderStyle)]
         public BorderStyle BorderStyle
         {
             get
