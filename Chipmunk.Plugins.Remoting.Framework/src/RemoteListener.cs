@@ -392,13 +392,16 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		/// <param name="package">Package to distribute.</param>
 		protected void DistributePackage(MessagePackage package)
 		{
-			foreach (IPEndPoint ipEP in _clientList)
+			lock (_clientList)
 			{
-				if (!ipEP.Address.Equals(package.senderIP))
+				foreach (IPEndPoint ipEP in _clientList)
 				{
-					DoSendDetails(package.messageBody, package.messageLen, ipEP);
-				}
-			} //foreach
+					if (!ipEP.Address.Equals(package.senderIP))
+					{
+						DoSendDetails(package.messageBody, package.messageLen, ipEP);
+					}
+				} //foreach
+			} //lock
 		} //DistributePackage
 
 		/// <summary>
@@ -516,18 +519,21 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		{
 			bool found = false;
 			IPEndPoint ipEP = null;
-			foreach(IPEndPoint ipConvPoint in _clientList)
+			lock (_clientList)
 			{
-				if (inviteeIP.Equals(ipConvPoint.Address))
+				foreach(IPEndPoint ipConvPoint in _clientList)
 				{
-					found = true;
+					if (inviteeIP.Equals(ipConvPoint.Address))
+					{
+						found = true;
+					} //if
+				} //foreach
+				if (!found)
+				{
+					ipEP = new IPEndPoint(inviteeIP,ClientPort);
+					_clientList.Add(ipEP);
 				} //if
-			} //foreach
-			if (!found)
-			{
-				ipEP = new IPEndPoint(inviteeIP,ClientPort);
-				_clientList.Add(ipEP);
-			} //if
+			} //lock
 			return !found;
 		} //AddToClientList
 
@@ -537,14 +543,17 @@ namespace Chipmunk.Plugins.Remoting.Framework
 		/// <param name="ipToRemove">Ip Address to remove</param>
 		protected void RemoveFromClientList(IPAddress ipToRemove)
 		{
-			foreach(IPEndPoint ipConvPoint in _clientList)
+			lock (_clientList)
 			{
-				if (ipConvPoint.Address.Equals(ipToRemove))
+				foreach(IPEndPoint ipConvPoint in _clientList)
 				{
-					_clientList.Remove(ipConvPoint);
-					break;
-				} //if
-			} //foreach
+					if (ipConvPoint.Address.Equals(ipToRemove))
+					{
+						_clientList.Remove(ipConvPoint);
+						break;
+					} //if
+				} //foreach
+			} //lock
 		} //RemoveFromClientList
 		#endregion
 	} //ChipmunkRemoteListener class

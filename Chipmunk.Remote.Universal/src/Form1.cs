@@ -289,11 +289,11 @@ namespace Chipmunk.Remote.Universal {
         /// </summary>
         private void timer1_Tick(object sender, System.EventArgs e) {
             if (this.client != null) {
-                if (!this.client.IsRunning) {
-                    this.client.Start();
-                }
-
                 try {
+                    if (!this.client.IsRunning) {
+                        this.client.Start();
+                    }
+
                     if (!this.client.IsInConversation) {
                         this.client.SendInviteRequest(this.settings.ServerPort);
                     }
@@ -384,10 +384,10 @@ namespace Chipmunk.Remote.Universal {
             this.client.OnTerminate += new TerminateEventHandler(this.client_OnTerminate);
 
             try {
-                this.client.Start();
-                // The timer is enabled before the first invite so that retries continue if the
-                // controller does not answer yet.
+                // The timer is enabled before the client starts so that retries continue if the
+                // controller does not answer yet, and so that the catch below reports a failed start.
                 this.timer1.Enabled = true;
+                this.client.Start();
                 this.client.SendInviteRequest(this.settings.ServerPort);
             } catch (Exception ex) {
                 if (this.timer1.Enabled) {

@@ -260,6 +260,7 @@ namespace Chipmunk
                 {
                     // create formatter
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new CommandTreeBinder();
 
                     // deserialize
                     folder = (Folder)formatter.Deserialize(fileStream);
@@ -349,6 +350,7 @@ namespace Chipmunk
                 {
                     // create formatter
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new CommandTreeBinder();
 
                     // deserialize data
                     StateService.CommandTreeProvider.CommandTree = (Root)formatter.Deserialize(fileStream);
@@ -581,6 +583,10 @@ namespace Chipmunk
                     // serialize
                     formatter.Serialize(fileStream, StateService.CommandTreeProvider.CommandTree);
                 }
+                else
+                {
+                    throw new ArgumentException(string.Format("\"{0}\" is neither an xml nor a dat file.", Path.GetFileName(file)));
+                }
 
                 // update status
                 StateService.CommandTreeChanged = false;
@@ -672,6 +678,10 @@ namespace Chipmunk
                     // serialize
                     formatter.Serialize(fileStream, temp);
                 }
+                else
+                {
+                    throw new ArgumentException(string.Format("\"{0}\" is neither an xml nor a dat file.", Path.GetFileName(file)));
+                }
             }
             catch (Exception e)
             {
@@ -727,6 +737,29 @@ namespace Chipmunk
             catch (Exception ex)
             {
                 GlobalErrorHandler.OnChipmunkException(null, new ExceptionEventArgs(ex));
+            }
+        }
+
+        /// <summary>
+        /// Lets a dat file build only the command tree's own types, so that a file from elsewhere
+        /// cannot make the formatter create any other object.
+        /// </summary>
+        private sealed class CommandTreeBinder : SerializationBinder
+        {
+            private static readonly Type[] types = new Type[] {
+                typeof(Root), typeof(Folder), typeof(Macro), typeof(Command), typeof(Event), typeof(Payload),
+                typeof(Variable), typeof(NodeType), typeof(Status), typeof(System.Collections.ArrayList) };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                foreach (Type type in types)
+                {
+                    if (type.FullName == typeName)
+                    {
+                        return type;
+                    }
+                }
+                throw new SerializationException(string.Format("The type \"{0}\" is not part of a Command Tree.", typeName));
             }
         }
     }

@@ -532,15 +532,15 @@ namespace NorsaVio
 					// Throws if the connect failed; the catch then raises Disconnected.
 					socket.EndConnect(result);
 									
+					// Set before the first receive is started, so OnEndReceive takes data that
+					// arrives at once instead of dropping it.
+					connected = true;
+
 					//begin reading any returning data					
 					AsyncCallback endRecieve = new AsyncCallback(OnEndReceive);
 
 					//process incoming response
 					socket.BeginReceive(Buffer, 0, Buffer.Length, SocketFlags.None, endRecieve, null);
-
-					// Set only after the first receive is started, so OnEndReceive never sees
-					// connected true without a receive pending.
-					connected = true;
 				}
 			}
 			catch(Exception e) 

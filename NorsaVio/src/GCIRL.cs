@@ -94,10 +94,10 @@ namespace NorsaVio
 					else {
 						if ((cHeader[jj]>'@')&&(cHeader[jj]<'E')) {
 							if (!word) {
-								uncomprStr=uncomprStr+","+strLWord;
+								uncomprStr+=strLWord;
 								word = true;
 							}
-							uncomprStr+=strLWord;
+							uncomprStr=uncomprStr+","+strLWord;
 						}
 					}
 					ii=jj+1;

@@ -67,6 +67,42 @@ namespace Chipmunk.Tests.Core
 		}
 
 		[Fact]
+		public void SavingUnderAnotherExtensionReportsTheErrorAndKeepsTheTreeUnsaved()
+		{
+			StateService.CommandTreeProvider.CommandTree = new Root();
+			StateService.CommandTreeChanged = true;
+			string path = Path.Combine(Path.GetTempPath(), "chipmunk-tree-" + Guid.NewGuid() + ".txt");
+			string shown = null;
+			System.Threading.Thread ui = new System.Threading.Thread(() =>
+			{
+				// closes the message box that the save shows
+				System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+				timer.Interval = 300;
+				timer.Tick += delegate
+				{
+					foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+					{
+						shown = form.Text;
+						form.Close();
+						timer.Stop();
+						return;
+					}
+				};
+				timer.Start();
+				FileIO.SerializeCommandTree(path);
+				timer.Dispose();
+			});
+			ui.SetApartmentState(System.Threading.ApartmentState.STA);
+			ui.Start();
+			Assert.True(ui.Join(10000));
+
+			Assert.Equal("Save File Error", shown);
+			Assert.True(StateService.CommandTreeChanged);
+			Assert.NotEqual(path, IsolatedStorage.Settings.FilePath);
+			Assert.False(File.Exists(path));
+		}
+
+		[Fact]
 		public void ShippedSampleIsValidAndSchemaRejectsAForeignElement()
 		{
 			XmlReaderSettings settings = new XmlReaderSettings();

@@ -124,6 +124,13 @@ namespace Chipmunk.Tests.GC100
 
 			Assert.Equal("0000 0067 0003 0000 0060 0018 0030 0018 0018 0018", learned);
 			Assert.EndsWith(",40000,1,1,96,24,48,24,24,24\r", gc.IRConnectors[new Address(3, 2)].GetSendIRCommand(learned));
+
+			// compressed: the letter A after the first pair repeats that pair
+			learned = null;
+			unit.PushSerial(1, "GC-IRL,40000,96,24A,48,24,24,24\r");
+			for (int i = 0; i < 100 && learned == null; i++)
+				Thread.Sleep(20);
+			Assert.Equal("0000 0067 0004 0000 0060 0018 0060 0018 0030 0018 0018 0018", learned);
 		}
 
 		[Fact]

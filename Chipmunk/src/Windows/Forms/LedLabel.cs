@@ -606,7 +606,7 @@ namespace Chipmunk.Windows.Forms
             // it does not recalculate the segment size and loop.
             if (!_changingSegmentSize)
             {
-                if (_resizeMode == LedResizeMode.RetainSegmentSize)
+                if (_resizeMode == LedResizeMode.RetainRowsAndColumns)
                 {
                     RecalculateSegmentSize();
                 }
